@@ -435,6 +435,7 @@ namespace Belriren
 			this.Controls.Add(this.bTlacitko2);
 			this.Controls.Add(this.bNacist);
 			this.Controls.Add(this.bTest);
+			this.KeyPreview = true;
 			this.MaximizeBox = false;
 			this.Menu = this.mainMenu1;
 			this.Text = "Plant-IS";

@@ -1,0 +1,206 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Belriren;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Plantis.Tests
+{
+	/// <summary>
+	/// The program started as MainForm.Main starts it, on its own UI thread, with a new empty
+	/// database and its own folders. The test drives it from its thread: it clicks through the UI
+	/// thread and answers the dialogs and message boxes that the program opens.
+	/// </summary>
+	public sealed class Aplikace : IDisposable
+	{
+		public readonly string Adresar;
+		public readonly List<Exception> Chyby = new List<Exception>();
+		private static Control fPosel;
+		private static readonly System.Collections.Concurrent.BlockingCollection<Action> fPrace = new System.Collections.Concurrent.BlockingCollection<Action>();
+		private readonly ManualResetEvent fKonec = new ManualResetEvent(false);
+
+		/// <summary>
+		/// One UI thread for all tests: the program's shared dialogs (Zbozi.Form and the others)
+		/// live on as long as the process.
+		/// </summary>
+		private static void SpustVlakno()
+		{
+			if (fPosel != null) return;
+			ManualResetEvent pripraveno = new ManualResetEvent(false);
+			Thread t = new Thread(() =>
+			{
+				fPosel = new Control();
+				fPosel.CreateControl();
+				pripraveno.Set();
+				foreach (Action a in fPrace.GetConsumingEnumerable()) a();
+			});
+			t.SetApartmentState(ApartmentState.STA);
+			t.IsBackground = true;
+			t.Start();
+			pripraveno.WaitOne();
+		}
+
+		public static string ExeAdresar { get { return Path.GetDirectoryName(typeof(MainForm).Assembly.Location); } }
+
+		public static Aplikace Spust(Action<Config> aNastaveni = null)
+		{
+			return new Aplikace(aNastaveni);
+		}
+
+		private Aplikace(Action<Config> aNastaveni)
+		{
+			SpustVlakno();
+			Adresar = Path.Combine(Path.GetTempPath(), "plantis-test-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(Path.Combine(Adresar, "Upload"));
+			Directory.CreateDirectory(Path.Combine(Adresar, "Download"));
+			File.Delete(Path.Combine(ExeAdresar, Config.DatabaseFileName));
+			Config c = Config.Instance;
+			c.NactiNastaveni();
+			c.UploadDir = Path.Combine(Adresar, "Upload");
+			c.DownloadDir = Path.Combine(Adresar, "Download");
+			c.PortTiskarny = Path.Combine(Adresar, "tiskarna.txt");
+			if (aNastaveni != null) aNastaveni(c);
+
+			MainForm.Hlavni = null;
+			fPrace.Add(() =>
+			{
+				try { typeof(MainForm).GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null); }
+				catch (Exception e) { lock (Chyby) Chyby.Add(e); }
+				fKonec.Set();
+			});
+			// No database file: the program makes an empty one and says so.
+			Assert.StartsWith("Založena prázdná databáze", Zprava("OK"));
+			Cekej(() => MainForm.Hlavni != null && MainForm.Hlavni.Visible);
+		}
+
+		public MainForm Hlavni { get { return MainForm.Hlavni; } }
+		public UniDb Db { get { return MainForm.Hlavni.Db; } }
+
+		/// <summary>Runs on the UI thread and waits for the result.</summary>
+		public T V<T>(Func<T> aFunkce)
+		{
+			if (fKonec.WaitOne(0)) throw new InvalidOperationException("The program has ended: " + string.Join("; ", Chyby));
+			IAsyncResult r = fPosel.BeginInvoke(aFunkce);
+			if (WaitHandle.WaitAny(new WaitHandle[] { r.AsyncWaitHandle, fKonec }, 30000) != 0)
+			{
+				if (r.IsCompleted) return (T)fPosel.EndInvoke(r);
+				throw new TimeoutException("The UI thread did not answer: " + string.Join("; ", Chyby));
+			}
+			return (T)fPosel.EndInvoke(r);
+		}
+
+		public void V(Action aAkce)
+		{
+			V<object>(() => { aAkce(); return null; });
+		}
+
+		/// <summary>Starts on the UI thread without waiting, as a user's click that opens a modal dialog.</summary>
+		public void Pozadi(Action aAkce)
+		{
+			fPosel.BeginInvoke(new Action(() =>
+			{
+				try { aAkce(); }
+				catch (Exception e) { lock (Chyby) Chyby.Add(e); }
+			}));
+		}
+
+		public void Cekej(Func<bool> aPodminka, int aMs = 20000)
+		{
+			DateTime konec = DateTime.Now.AddMilliseconds(aMs);
+			while (!V(aPodminka))
+			{
+				if (fKonec.WaitOne(0)) throw new InvalidOperationException("The program has ended: " + string.Join("; ", Chyby));
+				if (DateTime.Now > konec) throw new TimeoutException("The UI did not get there in time.");
+				Thread.Sleep(30);
+			}
+		}
+
+		private Form Otevreny(Func<Form, bool> aPodminka)
+		{
+			return Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && aPodminka(f));
+		}
+
+		/// <summary>Waits until a form of the type is open and returns it.</summary>
+		public T Okno<T>() where T : Form
+		{
+			Form f = null;
+			Cekej(() => (f = Otevreny(x => x is T)) != null);
+			return (T)f;
+		}
+
+		/// <summary>Waits for a message box, answers it with the button (OK, Yes, No, Cancel) and returns its text.</summary>
+		public string Zprava(string aTlacitko)
+		{
+			Form f = null;
+			Cekej(() => (f = Otevreny(x => x.GetType().Name == "MessageBoxForm")) != null);
+			return V(() =>
+			{
+				string text = (string)f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
+				Button b = f.Controls.OfType<Button>().First(x => x.Text == aTlacitko);
+				f.BeginInvoke(new Action(b.PerformClick));
+				return text;
+			});
+		}
+
+		public static T Pole<T>(object aObjekt, string aJmeno)
+		{
+			return (T)aObjekt.GetType().GetField(aJmeno, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(aObjekt);
+		}
+
+		public static object Volej(object aObjekt, string aMetoda, params object[] aParametry)
+		{
+			MethodInfo m = aObjekt.GetType().GetMethod(aMetoda, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
+			try { return m.Invoke(aObjekt, aParametry); }
+			catch (TargetInvocationException e) { throw e.InnerException; }
+		}
+
+		/// <summary>Clicks a menu item or button of the form, found by its field name.</summary>
+		public void Klikni(Form aForm, string aPrvek)
+		{
+			object o = V(() => Pole<object>(aForm, aPrvek));
+			if (o is MenuItem) Pozadi(((MenuItem)o).PerformClick);
+			else Pozadi(((Button)o).PerformClick);
+		}
+
+		/// <summary>Types text into the focused control as keys from the keyboard.</summary>
+		public void Pis(string aKlavesy)
+		{
+			Pozadi(() => SendKeys.SendWait(aKlavesy));
+			Thread.Sleep(200);
+		}
+
+		public void Dispose()
+		{
+			try
+			{
+				V(() =>
+				{
+					foreach (Form f in Application.OpenForms.Cast<Form>().Reverse().ToList())
+					{
+						if (f is MainForm) continue;
+						f.DialogResult = DialogResult.Cancel;
+						f.Close();
+					}
+				});
+				Thread.Sleep(100);
+				V(() =>
+				{
+					MainForm.Hlavni.SmiRovnouZavrit = true;
+					MainForm.Hlavni.Close();
+				});
+				fKonec.WaitOne(10000);
+				MainForm.Hlavni.Db.Connection.Close();
+			}
+			finally
+			{
+				try { Directory.Delete(Adresar, true); } catch { }
+			}
+		}
+	}
+}
