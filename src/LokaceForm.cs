@@ -32,6 +32,9 @@ namespace Belriren
 			InitializeComponent();
 
             LokaceDataSet = new DataSet();
+            // Mono's DataGrid takes the CurrentCell that Nastav sets before the dialog is shown
+            // only once the grid's window exists.
+            IntPtr okno = grLokace.Handle;
 		}
         /// <summary>
         /// Returns one shared dialog, created on first use. Every caller gets the same instance and

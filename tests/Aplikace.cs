@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
+using System.Data.SqlServerCe;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -48,18 +50,25 @@ namespace Plantis.Tests
 
 		public static string ExeAdresar { get { return Path.GetDirectoryName(typeof(MainForm).Assembly.Location); } }
 
-		public static Aplikace Spust(Action<Config> aNastaveni = null)
+		private readonly string fIni;
+
+		/// <summary>
+		/// Starts the program; with aNovaDatabaze it has no database file and makes a new one.
+		/// aNastaveni changes the settings read from Plantis.ini for this run.
+		/// </summary>
+		public static Aplikace Spust(Action<Config> aNastaveni = null, bool aNovaDatabaze = true)
 		{
-			return new Aplikace(aNastaveni);
+			return new Aplikace(aNastaveni, aNovaDatabaze);
 		}
 
-		private Aplikace(Action<Config> aNastaveni)
+		private Aplikace(Action<Config> aNastaveni, bool aNovaDatabaze)
 		{
 			SpustVlakno();
+			fIni = File.ReadAllText(Config.CfgFile());
 			Adresar = Path.Combine(Path.GetTempPath(), "plantis-test-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(Path.Combine(Adresar, "Upload"));
 			Directory.CreateDirectory(Path.Combine(Adresar, "Download"));
-			File.Delete(Path.Combine(ExeAdresar, Config.DatabaseFileName));
+			if (aNovaDatabaze) File.Delete(Path.Combine(ExeAdresar, Config.DatabaseFileName));
 			Config c = Config.Instance;
 			c.NactiNastaveni();
 			c.UploadDir = Path.Combine(Adresar, "Upload");
@@ -75,7 +84,7 @@ namespace Plantis.Tests
 				fKonec.Set();
 			});
 			// No database file: the program makes an empty one and says so.
-			Assert.StartsWith("Založena prázdná databáze", Zprava("OK"));
+			if (aNovaDatabaze) Assert.StartsWith("Založena prázdná databáze", Zprava("OK"));
 			Cekej(() => MainForm.Hlavni != null && MainForm.Hlavni.Visible);
 		}
 
@@ -85,6 +94,7 @@ namespace Plantis.Tests
 		/// <summary>Runs on the UI thread and waits for the result.</summary>
 		public T V<T>(Func<T> aFunkce)
 		{
+			if (!fPosel.InvokeRequired) return aFunkce();
 			if (fKonec.WaitOne(0)) throw new InvalidOperationException("The program has ended: " + string.Join("; ", Chyby));
 			IAsyncResult r = fPosel.BeginInvoke(aFunkce);
 			if (WaitHandle.WaitAny(new WaitHandle[] { r.AsyncWaitHandle, fKonec }, 30000) != 0)
@@ -116,7 +126,8 @@ namespace Plantis.Tests
 			while (!V(aPodminka))
 			{
 				if (fKonec.WaitOne(0)) throw new InvalidOperationException("The program has ended: " + string.Join("; ", Chyby));
-				if (DateTime.Now > konec) throw new TimeoutException("The UI did not get there in time.");
+				if (DateTime.Now > konec)
+					throw new TimeoutException("The UI did not get there in time. Open: " + V(() => string.Join(", ", Application.OpenForms.Cast<Form>().Where(f => f.Visible).Select(f => f.GetType().Name + " '" + f.Text + "'"))) + " Errors: " + string.Join("; ", Chyby));
 				Thread.Sleep(30);
 			}
 		}
@@ -148,6 +159,37 @@ namespace Plantis.Tests
 			});
 		}
 
+		/// <summary>Inserts a row of values, in the table's column order, into the program's database.</summary>
+		public void Vloz(string aTabulka, params object[] aHodnoty)
+		{
+			V(() =>
+			{
+				SqlCeCommand q = new SqlCeCommand("INSERT INTO " + aTabulka + " VALUES (" + string.Join(",", aHodnoty.Select(h => "?")) + ")", Db.Connection);
+				foreach (object h in aHodnoty) q.Parameters.Add("p", SqlDbType.NVarChar).Value = h ?? DBNull.Value;
+				q.ExecuteNonQuery();
+			});
+		}
+
+		public int Pocet(string aTabulka, string aPodminka = "1=1")
+		{
+			return V(() => Db.QueryInt("SELECT CONVERT(integer,COUNT(*)) FROM " + aTabulka + " WHERE " + aPodminka));
+		}
+
+		/// <summary>
+		/// A typed character reaching the focused control as the keyboard's WM_CHAR does: through
+		/// its form's key preview, then its own KeyPress.
+		/// </summary>
+		public void Klavesa(Control aPrvek, char aZnak)
+		{
+			Pozadi(() => Volej(aPrvek, "ProcessKeyMessage", Message.Create(aPrvek.Handle, 0x102, (IntPtr)aZnak, IntPtr.Zero)));
+		}
+
+		/// <summary>Waits until the program ends.</summary>
+		public bool Skoncil(int aMs = 10000)
+		{
+			return fKonec.WaitOne(aMs);
+		}
+
 		public static T Pole<T>(object aObjekt, string aJmeno)
 		{
 			return (T)aObjekt.GetType().GetField(aJmeno, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(aObjekt);
@@ -155,7 +197,9 @@ namespace Plantis.Tests
 
 		public static object Volej(object aObjekt, string aMetoda, params object[] aParametry)
 		{
-			MethodInfo m = aObjekt.GetType().GetMethod(aMetoda, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
+			MethodInfo m = null;
+			for (Type t = aObjekt.GetType(); m == null; t = t.BaseType)
+				m = t.GetMethod(aMetoda, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
 			try { return m.Invoke(aObjekt, aParametry); }
 			catch (TargetInvocationException e) { throw e.InnerException; }
 		}
@@ -168,37 +212,37 @@ namespace Plantis.Tests
 			else Pozadi(((Button)o).PerformClick);
 		}
 
-		/// <summary>Types text into the focused control as keys from the keyboard.</summary>
-		public void Pis(string aKlavesy)
-		{
-			Pozadi(() => SendKeys.SendWait(aKlavesy));
-			Thread.Sleep(200);
-		}
-
 		public void Dispose()
 		{
 			try
 			{
-				V(() =>
+				if (!fKonec.WaitOne(0))
 				{
-					foreach (Form f in Application.OpenForms.Cast<Form>().Reverse().ToList())
+					// The open dialogs are closed from the top one down, then the main window.
+					Form f;
+					while ((f = V(() => Otevreny(x => !(x is MainForm)))) != null)
 					{
-						if (f is MainForm) continue;
-						f.DialogResult = DialogResult.Cancel;
-						f.Close();
+						V(() =>
+						{
+							foreach (Form x in new Form[] { f, MainForm.Hlavni })
+							{
+								FieldInfo smi = x.GetType().GetField("SmiRovnouZavrit", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
+								if (smi != null) smi.SetValue(x, true);
+							}
+							f.DialogResult = DialogResult.Cancel;
+						});
+						Form zavreny = f;
+						Cekej(() => !zavreny.Visible);
 					}
-				});
-				Thread.Sleep(100);
-				V(() =>
-				{
-					MainForm.Hlavni.SmiRovnouZavrit = true;
-					MainForm.Hlavni.Close();
-				});
-				fKonec.WaitOne(10000);
-				MainForm.Hlavni.Db.Connection.Close();
+					V(() => MainForm.Hlavni.SmiRovnouZavrit = true);
+					Pozadi(MainForm.Hlavni.Close);
+					if (!fKonec.WaitOne(10000)) throw new TimeoutException("The program did not end.");
+				}
+				if (MainForm.Hlavni != null) MainForm.Hlavni.Db.Connection.Close();
 			}
 			finally
 			{
+				File.WriteAllText(Config.CfgFile(), fIni);
 				try { Directory.Delete(Adresar, true); } catch { }
 			}
 		}
