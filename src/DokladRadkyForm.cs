@@ -1208,7 +1208,7 @@ namespace Belriren
 			{
 				DataTable tab=(DataTable)grDoklad2.DataSource;
 				DataView view=tab.DefaultView;
-				string Sloupec=tab.Columns[hti.Column].ColumnName;
+				string Sloupec=SloupceGridu.GridColumnStyles[hti.Column].MappingName;
 				// Clicking the same header again switches to descending order. Clicking a
 				// different header sorts ascending.
 				if (view.Sort==Sloupec)
