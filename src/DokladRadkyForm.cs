@@ -546,9 +546,9 @@ namespace Belriren
 			this.eKodZbozi.Text="";
 			this.eKodZbozi.Focus();
 			this.eKodZbozi.SelectAll();
-			// The adapter and grid style are rebuilt only when the document type changes, because
-			// their commands and columns depend on it.
-			if (dsDoklad2==null | DruhDokladu!=DruhDokladuMinuly) PripravDoklad2();
+			// The adapter and grid style are rebuilt for every document: their commands and columns
+			// depend on its type, and the discount is read from its header.
+			PripravDoklad2();
 			DruhDokladuMinuly=DruhDokladu;
 			dsDoklad2.Clear();
 			dDoklad2.SelectCommand.Parameters["@Kod"].Value=CisloDokladu;

@@ -32,9 +32,6 @@ namespace Belriren
 			InitializeComponent();
 
             LokaceDataSet = new DataSet();
-            // Mono's DataGrid takes the CurrentCell that Nastav sets before the dialog is shown
-            // only once the grid's window exists.
-            IntPtr okno = grLokace.Handle;
 		}
         /// <summary>
         /// Returns one shared dialog, created on first use. Every caller gets the same instance and
@@ -154,6 +151,9 @@ namespace Belriren
         public void Nastav(short aPobocka, short aLokace)
         {
             NactiLokace();
+            // Mono's DataGrid takes the CurrentCell set below, before the dialog is shown, only
+            // once the grid's window exists.
+            IntPtr okno = grLokace.Handle;
             vyb_Pobocka = aPobocka;
             vyb_Lokace = aLokace;
             DataRow r;

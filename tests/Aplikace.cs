@@ -184,6 +184,17 @@ namespace Plantis.Tests
 			Pozadi(() => Volej(aPrvek, "ProcessKeyMessage", Message.Create(aPrvek.Handle, 0x102, (IntPtr)aZnak, IntPtr.Zero)));
 		}
 
+		/// <summary>Moves the grid's cursor to the row, once the grid has laid its rows out.</summary>
+		public void Radek(DataGrid aGrid, int aRadek)
+		{
+			Cekej(() =>
+			{
+				try { aGrid.CurrentRowIndex = aRadek; }
+				catch (IndexOutOfRangeException) { }
+				return aGrid.CurrentRowIndex == aRadek;
+			});
+		}
+
 		/// <summary>Waits until the program ends.</summary>
 		public bool Skoncil(int aMs = 10000)
 		{

@@ -212,5 +212,248 @@ namespace Plantis.Tests
 				Assert.Empty(a.Chyby);
 			}
 		}
+
+		private static DataTable Radky(Aplikace a, DokladRadkyForm r)
+		{
+			return a.V(() => (DataTable)Aplikace.Pole<DataGrid>(r, "grDoklad2").DataSource);
+		}
+
+		[Fact]
+		public void J11_Kody_vyhledani_a_zapis_radku()
+		{
+			using (Aplikace a = SpustSeZbozim())
+			{
+				DokladRadkyForm r = NovyDoklad(a, "mProdejNovy");
+				// Six digits: branch and goods detail; the one stock row gives location and batch.
+				Kod(a, r, "112345");
+				a.Cekej(() => Aplikace.Pole<Label>(r, "lZbozi").Text == "Růže");
+				Assert.Equal("SB", Prvek<Label>(a, r, "lLokace").Text);
+				Zapis(a, r, "3", "10.5");
+				Assert.Equal(1, a.Pocet("Prodej2", "Kod=1 AND Radek=1 AND ZboziDetKod=12345 AND OdkudLokace=2 AND PartieKod=7 AND Mnozstvi=3 AND JednCena=10.5 AND CelkCena=31.5 AND CenaObsahujeDPH='n'"));
+				// The same goods again raise that line by one.
+				Kod(a, r, "112345");
+				a.Cekej(() => Aplikace.Pole<TextBox>(r, "eMnozstvi").Text == "4");
+				Zapis(a, r, "4");
+				Assert.Equal(1, a.Pocet("Prodej2"));
+				Assert.Equal(1, a.Pocet("Prodej2", "Mnozstvi=4 AND CelkCena=42"));
+				// Twelve digits: also the branch and location; no stock row, so they stay.
+				Kod(a, r, "112346001001");
+				Zapis(a, r, "1");
+				Assert.Equal(1, a.Pocet("Prodej2", "Radek=2 AND ZboziDetKod=12346 AND OdkudPobocka=1 AND OdkudLokace=1 AND JednCena=14"));
+				// An EAN in the third EAN column; two stock rows open the stock dialog.
+				Kod(a, r, "8590000000028");
+				Zasoba z = a.Okno<Zasoba>();
+				a.Radek(Prvek<DataGrid>(a, z, "grZasoba"), 1);
+				a.Klikni(z, "bOK");
+				Zapis(a, r, "2");
+				Assert.Equal(1, a.Pocet("Prodej2", "Radek=3 AND ZboziDetKod=22222 AND OdkudLokace=2 AND PartieKod=9"));
+				// Text: the goods search, then the goods details.
+				a.Klikni(r, "mZDetailu");
+				Kod(a, r, "tul");
+				Zbozi zb = a.Okno<Zbozi>();
+				a.Cekej(() => Aplikace.Pole<DataGrid>(zb, "grZbozi").VisibleRowCount > 0);
+				a.Klikni(zb, "bOK");
+				a.Klikni(a.Okno<ZboziDet>(), "bOK");
+				Zapis(a, r, "6");
+				Assert.Equal(1, a.Pocet("Prodej2", "Radek=4 AND ZboziDetKod=22222 AND PartieKod=1 AND Mnozstvi=6"));
+				// A code that is not found: the message and no line.
+				Kod(a, r, "199999");
+				Assert.Equal("Zadaný kód nebyl nalezen v databázi!", a.Zprava("OK"));
+				Assert.Equal(4, a.Pocet("Prodej2"));
+
+				// A grid row loaded for editing and saved back.
+				DataGrid g = Prvek<DataGrid>(a, r, "grDoklad2");
+				a.Radek(g, 1);
+				a.Pozadi(() => Aplikace.Volej(g, "OnClick", EventArgs.Empty));
+				a.Cekej(() => Aplikace.Pole<TextBox>(r, "eMnozstvi").Text == "1");
+				Zapis(a, r, "7");
+				Assert.Equal(1, a.Pocet("Prodej2", "Radek=2 AND Mnozstvi=7 AND CelkCena=98"));
+
+				// A click on the quantity column's header sorts by quantity, again descending.
+				Func<System.Drawing.Point> hlavicka = () =>
+				{
+					for (int y = 0; y < 80; y++)
+						for (int x = 0; x < g.Width; x++)
+						{
+							DataGrid.HitTestInfo h = g.HitTest(x, y);
+							if (h.Type == DataGrid.HitTestType.ColumnHeader && h.Column == 1) return new System.Drawing.Point(x, y);
+						}
+					throw new InvalidOperationException("No column header.");
+				};
+				System.Drawing.Point b = a.V(hlavicka);
+				a.V(() => Aplikace.Volej(g, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, b.X, b.Y, 0)));
+				Assert.Equal("Mnozstvi", a.V(() => Radky(a, r).DefaultView.Sort));
+				a.V(() => Aplikace.Volej(g, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, b.X, b.Y, 0)));
+				Assert.Equal(new[] { 7m, 6m, 4m, 2m }, a.V(() => Radky(a, r).DefaultView.Cast<DataRowView>().Select(x => (decimal)x["Mnozstvi"]).ToArray()));
+				Assert.Empty(a.Chyby);
+			}
+		}
+
+		[Fact]
+		public void J12_Odstraneni_polozky_a_zmena_mista_a_detailu()
+		{
+			using (Aplikace a = SpustSeZbozim())
+			{
+				DokladRadkyForm r = NovyDoklad(a, "mProdejNovy");
+				Kod(a, r, "112345");
+				Zapis(a, r, "1");
+				Kod(a, r, "122222001001");
+				Zasoba z = a.Okno<Zasoba>();
+				a.Klikni(z, "bOK");
+				Zapis(a, r, "1");
+
+				// The location of the line being entered, through LokaceForm; typing its quantity
+				// enables the "!" buttons.
+				Kod(a, r, "112346");
+				TextBox m = Prvek<TextBox>(a, r, "eMnozstvi");
+				a.Cekej(() => m.Text == "1");
+				a.V(() => m.Text = "5");
+				a.Klavesa(m, '5');
+				a.Cekej(() => Aplikace.Pole<Button>(r, "btnZmenaMista").Enabled);
+				a.Klikni(r, "btnZmenaMista");
+				LokaceForm l = a.Okno<LokaceForm>();
+				a.Radek(Prvek<DataGrid>(a, l, "grLokace"), 1);
+				a.Klikni(l, "bOK");
+				a.Cekej(() => Aplikace.Pole<Label>(r, "lLokace").Text == "SB");
+				// The goods detail of the line being entered, through ZboziDet.
+				a.Klikni(r, "btnZmenaDetailu");
+				ZboziDet d = a.Okno<ZboziDet>();
+				a.Radek(Prvek<DataGrid>(a, d, "grZboziDet"), 0);
+				a.Klikni(d, "bOK");
+				a.Cekej(() => Aplikace.Pole<Label>(r, "lVelikost").Text == "40cm");
+				Zapis(a, r, "5");
+				Assert.Equal(1, a.Pocet("Prodej2", "Radek=3 AND ZboziDetKod=12345 AND OdkudLokace=2 AND Mnozstvi=5"));
+
+				// The first line, loaded from the grid, is removed from the grid and the database.
+				DataGrid g = Prvek<DataGrid>(a, r, "grDoklad2");
+				a.Radek(g, 0);
+				a.Pozadi(() => Aplikace.Volej(g, "OnClick", EventArgs.Empty));
+				a.Cekej(() => Aplikace.Pole<MenuItem>(r, "mOdstranitPolozku").Enabled);
+				a.Klikni(r, "mOdstranitPolozku");
+				a.Cekej(() => Radky(a, r).Rows.Count == 2);
+				Assert.Equal(0, a.Pocet("Prodej2", "Radek=1"));
+				Assert.Equal(2, a.Pocet("Prodej2"));
+				Assert.Empty(a.Chyby);
+			}
+		}
+
+		[Fact]
+		public void J13_Soucet_dokladu_z_databaze()
+		{
+			using (Aplikace a = SpustSeZbozim())
+			{
+				DokladRadkyForm r = NovyDoklad(a, "mProdejNovy");
+				Kod(a, r, "112345");
+				Zapis(a, r, "5", "10");
+				Kod(a, r, "122222001001");
+				a.Klikni(a.Okno<Zasoba>(), "bOK");
+				Zapis(a, r, "2", "6.25");
+				a.Klavesa(Prvek<TextBox>(a, r, "eKodZbozi"), (char)19);
+				SouhrnDokladuForm s = a.Okno<SouhrnDokladuForm>();
+				Assert.Equal(62.5m, decimal.Parse(a.V(() => Aplikace.Pole<Label>(s, "eHodnota").Text), System.Globalization.CultureInfo.CurrentCulture));
+				Assert.Equal(7m, decimal.Parse(a.V(() => Aplikace.Pole<Label>(s, "eMnozstvi").Text), System.Globalization.CultureInfo.CurrentCulture));
+				Assert.Equal("2", a.V(() => Aplikace.Pole<Label>(s, "ePocet").Text));
+				// 5 × 3 / 2 = 7.5 trolley units, / 100; the white goods have no load per plate.
+				Assert.Equal(0.075m.ToString("f2"), a.V(() => Aplikace.Pole<Label>(s, "ePocetVoziku").Text));
+				Assert.Equal("1", a.V(() => Aplikace.Pole<Label>(s, "ePocetChybnych").Text));
+				a.Klikni(s, "bZavrit");
+				a.Cekej(() => !s.Visible);
+			}
+		}
+
+		[Fact]
+		public void J14_Uzavreni_preruseni_a_zruseni_dokladu()
+		{
+			using (Aplikace a = SpustSeZbozim())
+			{
+				DokladRadkyForm r = NovyDoklad(a, "mInventuraNovy");
+				Kod(a, r, "112345");
+				Zapis(a, r, "1");
+				a.Klikni(r, "mUzavrit");
+				a.Zprava("Yes");
+				a.Cekej(() => !r.Visible);
+				Assert.Equal(1, a.Pocet("Invent1", "Kod=1 AND Status=2"));
+
+				r = NovyDoklad(a, "mInventuraNovy");
+				Kod(a, r, "112345");
+				Zapis(a, r, "1");
+				Prerus(a, r);
+				Assert.Equal(1, a.Pocet("Invent1", "Kod=2 AND Status=1"));
+
+				r = NovyDoklad(a, "mInventuraNovy");
+				Kod(a, r, "112345");
+				Zapis(a, r, "1");
+				a.Klikni(r, "mZrusit");
+				Assert.Equal("Opravdu chcete doklad zrušit?", a.Zprava("Yes"));
+				a.Cekej(() => !r.Visible);
+				Assert.Equal(0, a.Pocet("Invent1", "Kod=3"));
+				Assert.Equal(0, a.Pocet("Invent2", "Kod=3"));
+				Assert.Equal(2, a.Pocet("Invent2"));
+			}
+		}
+
+		[Fact]
+		public void J15_Tisk_velkoobchodniho_a_maloobchodniho_dokladu()
+		{
+			using (Aplikace a = SpustSeZbozim())
+			{
+				string tiskarna = Config.Instance.PortTiskarny;
+				File.WriteAllText(Path.Combine(Config.Instance.DownloadDir, "Prodej_A.txt"), "Doklad $NUMBER\r\n");
+				File.WriteAllText(Path.Combine(Config.Instance.DownloadDir, "Prodej_B.txt"), "Dekujeme\r\n");
+				DokladRadkyForm r = NovyDoklad(a, "mProdejNovy");
+				Kod(a, r, "112345");
+				Zapis(a, r, "2", "10");
+				a.Klikni(r, "mTestTisku");
+				Assert.Equal("Konec tisku", a.Zprava("OK"));
+				string tisk = File.ReadAllText(tiskarna);
+				Assert.Contains("Doklad [P-1-0001]", tisk);
+				Assert.Contains("Cena celkem bez DPH:             20.00", tisk);
+				Assert.Contains(" A   21 %     20.00      4.20     24.20", tisk);
+				Assert.Contains("Dekujeme", tisk);
+				Prerus(a, r);
+
+				File.Delete(tiskarna);
+				r = NovyDoklad(a, "mMaloProdejNovy", h => a.V(() => Aplikace.Pole<TextBox>(h, "eSleva").Text = "10"));
+				Kod(a, r, "112345");
+				Zapis(a, r, "3");
+				a.Klikni(r, "mTestTisku");
+				a.Zprava("OK");
+				string cislo = DateTime.Today.ToString("yy") + "01010001";
+				tisk = File.ReadAllText(tiskarna);
+				Assert.Contains("Doklad " + cislo, tisk);
+				// 3 × 12.10 = 36.30 with the price; 10 % off is 3.63; 32.67 rounds to 33.
+				Assert.Contains("Uplatnena sleva: 10 %            -3.63 A", tisk);
+				Assert.Contains("Zaokrouhleni:                     0.33 A", tisk);
+				Assert.Contains("Cena celkem vcetne DPH:          33.00", tisk);
+				Assert.Contains(" A   21 %     27.27      5.73     33.00", tisk);
+				// The receipt number is taken once and kept.
+				a.Klikni(r, "mTestTisku");
+				a.Zprava("OK");
+				Assert.Equal(2, File.ReadAllText(tiskarna).Split(new[] { "Doklad " + cislo }, StringSplitOptions.None).Length - 1);
+				Assert.Equal(1, a.Pocet("Prodej1", "Kod=2 AND CisloDokladu='" + cislo + "'"));
+				Assert.Equal(1, a.Pocet("PouzitaCisla", "Kod=100 AND MinuleCislo=1"));
+			}
+		}
+
+		[Fact]
+		public void J16_Sejmuti_kodu_zapise_radek_a_vyhleda_novy()
+		{
+			using (Aplikace a = SpustSeZbozim(c => c.TypTerminalu = 0))
+			{
+				DokladRadkyForm r = NovyDoklad(a, "mLikvidaceNovy");
+				PsionTeklogix.Barcode.Scanner skener = Prvek<PsionTeklogix.Barcode.Scanner>(a, r, "Scanner");
+				Kod(a, r, "112345");
+				a.Cekej(() => Aplikace.Pole<TextBox>(r, "eMnozstvi").Text == "1");
+				a.V(() => Aplikace.Pole<TextBox>(r, "eMnozstvi").Text = "8");
+				a.Pozadi(() => skener.Sejmi("8590000000011"));
+				a.Cekej(() => a.Pocet("Likvid2") == 1);
+				Assert.Equal(1, a.Pocet("Likvid2", "ZboziDetKod=12345 AND Mnozstvi=8"));
+				a.Cekej(() => Aplikace.Pole<TextBox>(r, "eMnozstvi").Text == "9");
+				Prerus(a, r);
+				// With the lines form hidden, a scan only reports the code.
+				a.Pozadi(() => skener.Sejmi("112345"));
+				Assert.Equal("Sejmutý kód: 112345", a.Zprava("OK"));
+			}
+		}
 	}
 }

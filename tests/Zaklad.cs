@@ -39,7 +39,8 @@ namespace Plantis.Tests
 				a.Klikni(a.Hlavni, "mZalozitDatabazi");
 				Assert.StartsWith("Chcete založit novou prázdnou databázi?", a.Zprava("Yes"));
 				Assert.StartsWith("Založena prázdná databáze", a.Zprava("OK"));
-				a.Cekej(() => a.Pocet("Pobocky") == 0);
+				a.Cekej(() => a.Db.Connection.State == System.Data.ConnectionState.Open);
+				Assert.Equal(0, a.Pocet("Pobocky"));
 				Assert.Equal(7, a.V(() => a.Db.QueryShort("SELECT Terminal FROM ConfigLocal")));
 				Assert.Equal(4, a.V(() => a.Db.QueryShort("SELECT AktLokace FROM ConfigLocal")));
 				Assert.Empty(a.Chyby);
@@ -116,7 +117,7 @@ namespace Plantis.Tests
 				a.Klikni(f, "bLokace");
 				LokaceForm l = a.Okno<LokaceForm>();
 				// The grid lists the locations ordered by branch; the second row is Prodejna, Regál.
-				a.V(() => Aplikace.Pole<DataGrid>(l, "grLokace").CurrentRowIndex = 1);
+				a.Radek(a.V(() => Aplikace.Pole<DataGrid>(l, "grLokace")), 1);
 				a.Klikni(l, "bOK");
 				a.Cekej(() => Aplikace.Pole<Button>(f, "bLokace").Text == "Prodejna, Regál");
 				a.V(() => Aplikace.Pole<TextBox>(f, "eTerminal").Text = "12");
