@@ -69,8 +69,9 @@ namespace Plantis.Tests
 			Directory.CreateDirectory(Path.Combine(Adresar, "Upload"));
 			Directory.CreateDirectory(Path.Combine(Adresar, "Download"));
 			if (aNovaDatabaze) File.Delete(Path.Combine(ExeAdresar, Config.DatabaseFileName));
+			// The settings as a newly started program reads them from Plantis.ini.
+			typeof(Config).GetField("fInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			Config c = Config.Instance;
-			c.NactiNastaveni();
 			c.UploadDir = Path.Combine(Adresar, "Upload");
 			c.DownloadDir = Path.Combine(Adresar, "Download");
 			c.PortTiskarny = Path.Combine(Adresar, "tiskarna.txt");

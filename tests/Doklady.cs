@@ -256,10 +256,18 @@ namespace Plantis.Tests
 				a.Klikni(a.Okno<ZboziDet>(), "bOK");
 				Zapis(a, r, "6");
 				Assert.Equal(1, a.Pocet("Prodej2", "Radek=4 AND ZboziDetKod=22222 AND PartieKod=1 AND Mnozstvi=6"));
+				// Text again, now choosing from the stock.
+				a.Klikni(r, "mZeZasoby");
+				Kod(a, r, "tul");
+				a.Cekej(() => zb.Visible && Aplikace.Pole<DataGrid>(zb, "grZbozi").VisibleRowCount > 0);
+				a.Klikni(zb, "bOK");
+				a.Klikni(a.Okno<Zasoba>(), "bOK");
+				Zapis(a, r, "1");
+				Assert.Equal(1, a.Pocet("Prodej2", "Radek=5 AND ZboziDetKod=22222 AND OdkudLokace=1 AND PartieKod=8"));
 				// A code that is not found: the message and no line.
 				Kod(a, r, "199999");
 				Assert.Equal("Zadaný kód nebyl nalezen v databázi!", a.Zprava("OK"));
-				Assert.Equal(4, a.Pocet("Prodej2"));
+				Assert.Equal(5, a.Pocet("Prodej2"));
 
 				// A grid row loaded for editing and saved back.
 				DataGrid g = Prvek<DataGrid>(a, r, "grDoklad2");
@@ -284,7 +292,7 @@ namespace Plantis.Tests
 				a.V(() => Aplikace.Volej(g, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, b.X, b.Y, 0)));
 				Assert.Equal("Mnozstvi", a.V(() => Radky(a, r).DefaultView.Sort));
 				a.V(() => Aplikace.Volej(g, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, b.X, b.Y, 0)));
-				Assert.Equal(new[] { 7m, 6m, 4m, 2m }, a.V(() => Radky(a, r).DefaultView.Cast<DataRowView>().Select(x => (decimal)x["Mnozstvi"]).ToArray()));
+				Assert.Equal(new[] { 7m, 6m, 4m, 2m, 1m }, a.V(() => Radky(a, r).DefaultView.Cast<DataRowView>().Select(x => (decimal)x["Mnozstvi"]).ToArray()));
 				Assert.Empty(a.Chyby);
 			}
 		}

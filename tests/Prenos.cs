@@ -152,6 +152,8 @@ namespace Plantis.Tests
 				a.Vloz("Pobocky", 1, "Centrála", "CEN", 111);
 				a.Vloz("Pobocky", 2, "Stará", "STA", 222);
 				a.Vloz("Pobocky", 3, "Zrušená", "ZRU", 333);
+				a.Vloz("Lokace", 1, 5, "Regál", "RE", 1);
+				a.Vloz("Lokace", 1, 6, "Pryč", "PR", 2);
 				string stazeno = Config.Instance.DownloadDir;
 				string pobocky = Path.Combine(stazeno, "Pobocky.dat");
 				ZapisTabulku(pobocky, new[] { "Kod", "Pobocka", "Zkratka" }, new[] { Uni.ftbSmallint, Uni.ftbString, Uni.ftbString },
@@ -161,7 +163,7 @@ namespace Plantis.Tests
 				File.WriteAllText(pobocky + Config.ImportFlag, "");
 				// Lokace has no flag: only a full import takes it.
 				ZapisTabulku(Path.Combine(stazeno, "Lokace.dat"), new[] { "Pobocka", "Kod", "Lokace", "Zkratka" }, new[] { Uni.ftbSmallint, Uni.ftbSmallint, Uni.ftbString, Uni.ftbString },
-					new object[] { 1, 5, "Regál", "RE", 555 });
+					new object[] { 1, 5, "Regál 2", "R2", 555 });
 
 				MenuItem uplny = a.V(() => Aplikace.Pole<MenuItem>(a.Hlavni, "mUplnyImport"));
 				a.Klikni(a.Hlavni, "mUplnyImport");
@@ -172,12 +174,14 @@ namespace Plantis.Tests
 				Assert.Equal(1, a.Pocet("Pobocky", "Kod=2 AND Pobocka='Nová' AND Zkratka='NOV' AND Hash=999"));
 				Assert.Equal(1, a.Pocet("Pobocky", "Kod=4 AND Pobocka='Přidaná' AND Zkratka IS NULL AND Hash=444"));
 				Assert.False(File.Exists(pobocky + Config.ImportFlag));
-				Assert.Equal(0, a.Pocet("Lokace"));
+				Assert.Equal(2, a.Pocet("Lokace"));
 
 				a.Klikni(a.Hlavni, "mUplnyImport");
 				a.Cekej(() => uplny.Checked);
 				Importuj(a);
-				Assert.Equal(1, a.Pocet("Lokace", "Pobocka=1 AND Kod=5 AND Lokace='Regál' AND Hash=555"));
+				// Found by its two-part key, changed; the other location, missing from the file, removed.
+				Assert.Equal(1, a.Pocet("Lokace"));
+				Assert.Equal(1, a.Pocet("Lokace", "Pobocka=1 AND Kod=5 AND Lokace='Regál 2' AND Hash=555"));
 				Assert.Equal(3, a.Pocet("Pobocky"));
 				Assert.False(a.V(() => uplny.Checked));
 				Assert.Empty(a.Chyby);

@@ -62,12 +62,13 @@ namespace Plantis.Tests
 		[Fact]
 		public void J3_Zakladni_nastaveni_ulozi_Plantis_ini_a_prejmenuje_tlacitka()
 		{
-			using (Aplikace a = Aplikace.Spust())
+			// Plantis.ini as the program reads it at its start.
+			using (Aplikace a = Aplikace.Spust(c => { File.AppendAllText(Config.CfgFile(), "PortTiskarnyRychlost=38400\r\nLokaciAutomaticky=False\r\n"); c.NactiNastaveni(); }))
 			{
 				a.Klikni(a.Hlavni, "mNastaveniZakladni");
 				NastaveniForm f = a.Okno<NastaveniForm>();
-				Assert.Equal(Config.Instance.DownloadDir, a.V(() => Aplikace.Pole<TextBox>(f, "eDownloadDir").Text));
-				Assert.Equal("19200", a.V(() => Aplikace.Pole<TextBox>(f, "ePortTiskarnyRychlost").Text));
+				Assert.Equal("38400", a.V(() => Aplikace.Pole<TextBox>(f, "ePortTiskarnyRychlost").Text));
+				Assert.False(a.V(() => Aplikace.Pole<CheckBox>(f, "eAutomatickyLokaci").Checked));
 				a.V(() =>
 				{
 					Aplikace.Pole<ComboBox>(f, "eTlacitko1Funkce").SelectedIndex = 2;
@@ -79,7 +80,7 @@ namespace Plantis.Tests
 				string ini = File.ReadAllText(Config.CfgFile());
 				Assert.Contains("Tlacitko1Funkce=2", ini);
 				Assert.Contains("PortTiskarnyRychlost=9600", ini);
-				Assert.Contains("DownloadDir=" + Config.Instance.DownloadDir, ini);
+				Assert.Contains("LokaciAutomaticky=False", ini);
 				a.Cekej(() => Aplikace.Pole<Button>(a.Hlavni, "bTlacitko1").Text == "Maloprodej");
 				Assert.Equal("Objednávka", a.V(() => Aplikace.Pole<Button>(a.Hlavni, "bTlacitko2").Text));
 			}
