@@ -471,6 +471,8 @@ namespace Belriren
 			AktZboziDetKod=(int)aRadek["ZboziDetKod"];
 			AktPobocka=(short)aRadek["OdkudPobocka"];
 			AktLokace=(short)aRadek["OdkudLokace"];
+			AktPartiePobocka=(short)aRadek["PartiePobocka"];
+			AktPartieKod=(int)aRadek["PartieKod"];
 			DoplnUdajeOAktZbozi();
 			DoplnUdajeOAktMiste();
 			PovolAkce();
@@ -626,6 +628,7 @@ namespace Belriren
 			// 
 			// grDoklad2
 			// 
+			this.grDoklad2.AllowSorting = false;
 			this.grDoklad2.Location = new System.Drawing.Point(0, 128);
 			this.grDoklad2.Size = new System.Drawing.Size(234, 147);
 			this.grDoklad2.Text = "dataGrid1";
@@ -1480,10 +1483,13 @@ namespace Belriren
 					CisloUctenky=String.Format("[P-{0}-{1}]", MainForm.Hlavni.Db.Terminal, CisloDokladu.ToString("0000"));
 
 				// The lines are reloaded from the database so the receipt shows exactly what was
-				// just saved, including the VAT rate column.
+				// just saved, including the VAT rate column. The grid is unbound meanwhile, or it
+				// keeps the rows of the earlier fill.
+				grDoklad2.DataSource=null;
 				dsDoklad2.Clear();
 				dDoklad2.SelectCommand.Parameters["@Kod"].Value=CisloDokladu;
 				dDoklad2.Fill(dsDoklad2,"Doklad2");
+				grDoklad2.DataSource=dsDoklad2.Tables[0];
 
 				string Tisk="";
 				Tisk+=Uni.DejSouborKTisku(Config.Instance.DownloadDir+"\\Prodej_A.txt", CisloUctenky);
@@ -1561,14 +1567,18 @@ namespace Belriren
 						// Zbytek is the whole-unit rounding difference, which can be negative.
 						// Example: a gross of 100.40 rounds to 100, giving -0.40.
 						decimal Zbytek=CelkemZaokrouhleno-CelkemSDph;
+						decimal Rozdil=Zbytek;
+						int Zbyva=Celkem.Count;
 						foreach (VypocetDph v in Celkem)
 						{
-							// Each rate gets a share of the rounding difference in proportion to
-							// its gross amount, to two decimals. Example: the total is 99.60, so
-							// the difference is 0.40. A rate with a gross of 74.70 gets
-							// 0.40*74.70/99.60 = 0.30. Zbytek is reduced by each share that is
-							// booked.
-							decimal Podil=Decimal.Round(Zbytek*v.VystupSDph/CelkemSDph, 2);
+							// Each rate gets a share of the whole rounding difference in proportion
+							// to its gross amount, to two decimals, and the last rate takes what
+							// remains, so the shares add up to the difference. Example: the total
+							// is 99.60, so the difference is 0.40. A rate with a gross of 74.70
+							// gets 0.40*74.70/99.60 = 0.30 and the last rate the remaining 0.10.
+							// Zbytek is reduced by each share that is booked.
+							decimal Podil=Decimal.Round(Rozdil*v.VystupSDph/CelkemSDph, 2);
+							if (--Zbyva==0) Podil=Zbytek;
 							if (Podil!=0)
 							{
 								Zaokrouhleni.PridejCastkuSDph(v.SazbaDphProcent, Podil);

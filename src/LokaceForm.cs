@@ -55,7 +55,9 @@ namespace Belriren
             sqlp1 = "SELECT a.Pobocka, a.Kod, b.Zkratka as Pobocka2,a.Lokace as Lokace2,a.Zkratka as Lokace3 FROM Lokace a LEFT OUTER JOIN Pobocky b on (b.Kod=a.Pobocka) ORDER BY b.Zkratka,a.Zkratka";
             SqlCeDataAdapter select = new SqlCeDataAdapter
                 (sqlp1, MainForm.Hlavni.Db.Connection);
-            // Clears earlier rows so that reloading on each call does not duplicate them.
+            // Clears earlier rows so that reloading on each call does not duplicate them. The grid
+            // is unbound meanwhile, or it keeps the rows of the earlier fill.
+            grLokace.DataSource = null;
             LokaceDataSet.Clear();
             select.Fill(LokaceDataSet,"Lokace");
             grLokace.DataSource = LokaceDataSet.Tables["Lokace"];

@@ -239,7 +239,9 @@ namespace Belriren
 			}
 
 			
-			// The old rows are cleared so new results replace them instead of merging with them.
+			// The old rows are cleared so new results replace them instead of merging with them. The
+			// grid is unbound meanwhile, or it keeps the rows of the earlier fill.
+			grOdberatele.DataSource = null;
 			OdbDataSet.Clear();
 			SqlCeAdapter.Fill(OdbDataSet, "Odberat");
 			// The table name "Odberat" must match SloupceGridu.MappingName, or the column style is

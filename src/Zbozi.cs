@@ -267,7 +267,9 @@ namespace Belriren
             SQL = string.Format(SQL, JenAktPobocka, ZboziPobocka, ZboziKod);
 
             SqlCeDataAdapter mDataAdapter = new SqlCeDataAdapter(SQL, MainForm.Hlavni.Db.Connection);
-            // Clear first, otherwise Fill would append the new rows to the previous result.
+            // Clear first, otherwise Fill would append the new rows to the previous result. The grid
+            // is unbound meanwhile, or it keeps the rows of the earlier fill.
+            grZasoba.DataSource = null;
             ZasobaDataSet.Clear();
             mDataAdapter.Fill(ZasobaDataSet, "Zasoba");
             grZasoba.DataSource = ZasobaDataSet.Tables["Zasoba"];
@@ -613,7 +615,9 @@ namespace Belriren
                 // Substring match on the upper-cased name, so "kol" becomes "%KOL%".
                 mDataAdapter.SelectCommand.Parameters[IndNazev].Value = "%" + eHlJmeno.Text.Trim().ToUpper() + "%";
             }
-            // Clear before Fill so old rows are not kept alongside the new ones.
+            // Clear before Fill so old rows are not kept alongside the new ones. The grid is unbound
+            // meanwhile, or it keeps the rows of the earlier fill.
+            grZbozi.DataSource = null;
             ZboziDataSet.Clear();
             mDataAdapter.Fill(ZboziDataSet, "Zbozi");
             grZbozi.DataSource = ZboziDataSet.Tables["Zbozi"];

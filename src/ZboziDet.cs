@@ -139,7 +139,9 @@ namespace Belriren
 				strSQLSelect = String.Format(strSQLSelect, ZboziPobocka, ZboziKod);
 				SqlCeDataAdapter da = new SqlCeDataAdapter(strSQLSelect, MainForm.Hlavni.Db.Connection);
 				// Clearing first drops the rows of the previously shown product, since the one
-				// form instance is reused.
+				// form instance is reused. The grid is unbound meanwhile, or it keeps the rows of the
+				// earlier fill.
+				grZboziDet.DataSource = null;
 				ZboziDetDataSet.Clear();
 				da.Fill(ZboziDetDataSet, "ZboziDet");
 				grZboziDet.DataSource = ZboziDetDataSet.Tables["ZboziDet"];

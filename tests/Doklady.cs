@@ -269,13 +269,13 @@ namespace Plantis.Tests
 				Assert.Equal("Zadaný kód nebyl nalezen v databázi!", a.Zprava("OK"));
 				Assert.Equal(5, a.Pocet("Prodej2"));
 
-				// A grid row loaded for editing and saved back.
+				// A grid row loaded for editing and saved back, with its location and batch.
 				DataGrid g = Prvek<DataGrid>(a, r, "grDoklad2");
-				a.Radek(g, 1);
+				a.Radek(g, 2);
 				a.Pozadi(() => Aplikace.Volej(g, "OnClick", EventArgs.Empty));
-				a.Cekej(() => Aplikace.Pole<TextBox>(r, "eMnozstvi").Text == "1");
+				a.Cekej(() => Aplikace.Pole<TextBox>(r, "eMnozstvi").Text == "2");
 				Zapis(a, r, "7");
-				Assert.Equal(1, a.Pocet("Prodej2", "Radek=2 AND Mnozstvi=7 AND CelkCena=98"));
+				Assert.Equal(1, a.Pocet("Prodej2", "Radek=3 AND Mnozstvi=7 AND CelkCena=35 AND OdkudLokace=2 AND PartieKod=9"));
 
 				// A click on the quantity column's header sorts by quantity, again descending.
 				Func<System.Drawing.Point> hlavicka = () =>
@@ -289,10 +289,15 @@ namespace Plantis.Tests
 					throw new InvalidOperationException("No column header.");
 				};
 				System.Drawing.Point b = a.V(hlavicka);
-				a.V(() => Aplikace.Volej(g, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, b.X, b.Y, 0)));
+				Action klik = () => a.V(() =>
+				{
+					Aplikace.Volej(g, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, b.X, b.Y, 0));
+					Aplikace.Volej(g, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, b.X, b.Y, 0));
+				});
+				klik();
 				Assert.Equal("Mnozstvi", a.V(() => Radky(a, r).DefaultView.Sort));
-				a.V(() => Aplikace.Volej(g, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, b.X, b.Y, 0)));
-				Assert.Equal(new[] { 7m, 6m, 4m, 2m, 1m }, a.V(() => Radky(a, r).DefaultView.Cast<DataRowView>().Select(x => (decimal)x["Mnozstvi"]).ToArray()));
+				klik();
+				Assert.Equal(new[] { 7m, 6m, 4m, 1m, 1m }, a.V(() => Radky(a, r).DefaultView.Cast<DataRowView>().Select(x => (decimal)x["Mnozstvi"]).ToArray()));
 				Assert.Empty(a.Chyby);
 			}
 		}
@@ -341,6 +346,45 @@ namespace Plantis.Tests
 				a.Cekej(() => Radky(a, r).Rows.Count == 2);
 				Assert.Equal(0, a.Pocet("Prodej2", "Radek=1"));
 				Assert.Equal(2, a.Pocet("Prodej2"));
+				Assert.Empty(a.Chyby);
+			}
+		}
+
+		[Fact]
+		public void J12_Vyber_zasoby_a_mista_podruhe_vrati_zvoleny_radek()
+		{
+			using (Aplikace a = SpustSeZbozim())
+			{
+				a.Vloz("Lokace", 1, 3, "Sklad C", "SC", 0);
+				a.Vloz("Zasoba", 1, 12346, 1, 1, 1, 5, 10, 0, 0);
+				a.Vloz("Zasoba", 1, 12346, 1, 3, 1, 6, 20, 0, 0);
+				DokladRadkyForm r = NovyDoklad(a, "mProdejNovy");
+				TextBox m = Prvek<TextBox>(a, r, "eMnozstvi");
+				// Rows are chosen with the arrow keys. Tulipán has two stock rows (SA, SB), Růže three
+				// (SA 60cm, SB 40cm, SC 60cm); the location picker lists SA, SB, SC and starts on the
+				// line's location.
+				foreach (object[] krok in new[] { new object[] { "8590000000028", 1, "SB", 1, Keys.Down, "SC" }, new object[] { "112346", 2, "SC", 2, Keys.Up, "SB" } })
+				{
+					Kod(a, r, (string)krok[0]);
+					Zasoba z = a.Okno<Zasoba>();
+					DataGrid g = Prvek<DataGrid>(a, z, "grZasoba");
+					for (int i = 0; i < (int)krok[1]; i++) a.V(() => Aplikace.Volej(g, "ProcessDialogKey", Keys.Down));
+					a.Klikni(z, "bOK");
+					a.Cekej(() => Aplikace.Pole<Label>(r, "lLokace").Text == (string)krok[2]);
+					a.V(() => m.Text = "5");
+					a.Klavesa(m, '5');
+					a.Cekej(() => Aplikace.Pole<Button>(r, "btnZmenaMista").Enabled);
+					a.Klikni(r, "btnZmenaMista");
+					LokaceForm l = a.Okno<LokaceForm>();
+					g = Prvek<DataGrid>(a, l, "grLokace");
+					Assert.Equal((int)krok[3], a.V(() => g.CurrentRowIndex));
+					a.V(() => Aplikace.Volej(g, "ProcessDialogKey", krok[4]));
+					a.Klikni(l, "bOK");
+					a.Cekej(() => Aplikace.Pole<Label>(r, "lLokace").Text == (string)krok[5]);
+					Zapis(a, r, "5");
+				}
+				Assert.Equal(1, a.Pocet("Prodej2", "Radek=1 AND ZboziDetKod=22222 AND OdkudLokace=3 AND PartieKod=9"));
+				Assert.Equal(1, a.Pocet("Prodej2", "Radek=2 AND ZboziDetKod=12346 AND OdkudLokace=2 AND PartieKod=6"));
 				Assert.Empty(a.Chyby);
 			}
 		}
@@ -440,6 +484,27 @@ namespace Plantis.Tests
 				Assert.Equal(2, File.ReadAllText(tiskarna).Split(new[] { "Doklad " + cislo }, StringSplitOptions.None).Length - 1);
 				Assert.Equal(1, a.Pocet("Prodej1", "Kod=2 AND CisloDokladu='" + cislo + "'"));
 				Assert.Equal(1, a.Pocet("PouzitaCisla", "Kod=100 AND MinuleCislo=1"));
+				Prerus(a, r);
+
+				// Two rates: 36.30 at 21 % and 20.11 at 12 % make 56.41, rounded to 56. The 21 % rate
+				// gets -0.41 × 36.30 / 56.41 = -0.26 of the difference, the last rate the other -0.15.
+				a.Vloz("SazbyDph", 2, 12, 0);
+				a.Vloz("Zbozi", 1, 33333, "Lilie", "Lilium", "LILI", 2, 0);
+				a.Vloz("ZboziDet", 1, 33333, 1, 33333, "50cm", 1, "", "", 18, 20.11, null, null, null, null, null, 3, 0);
+				File.Delete(tiskarna);
+				r = NovyDoklad(a, "mMaloProdejNovy");
+				Kod(a, r, "112345");
+				Zapis(a, r, "3");
+				Kod(a, r, "133333");
+				Zapis(a, r, "1");
+				a.Klikni(r, "mTestTisku");
+				a.Zprava("OK");
+				tisk = File.ReadAllText(tiskarna);
+				Assert.Contains("Zaokrouhleni:                    -0.26 A", tisk);
+				Assert.Contains("Zaokrouhleni:                    -0.15 B", tisk);
+				Assert.Contains("Cena celkem vcetne DPH:          56.00", tisk);
+				Assert.Contains(" A   21 %     29.79      6.25     36.04", tisk);
+				Assert.Contains(" B   12 %     17.82      2.14     19.96", tisk);
 			}
 		}
 
