@@ -317,6 +317,7 @@ namespace Belriren
 										// marks the table as matching the database.
 										dDoklad2.Update(dsDoklad2.Tables[0]);
 										dsDoklad2.AcceptChanges();
+										grDoklad2.Invalidate();
 									}
 									catch (Exception v)
 									{
@@ -402,6 +403,7 @@ namespace Belriren
 										r["OdkudLokace2"]=this.lLokace.Text;
 										dDoklad2.Update(dsDoklad2.Tables[0]);
 										dsDoklad2.AcceptChanges();
+										grDoklad2.Invalidate();
 									}
 									catch (Exception v)
 									{
@@ -1218,6 +1220,7 @@ namespace Belriren
 					view.Sort=Sloupec+" DESC";
 				else
 					view.Sort=Sloupec;
+				grDoklad2.Invalidate();
 			}
 		}
 
