@@ -83,6 +83,7 @@ namespace Belriren
 			SqlCeCommand Query = new SqlCeCommand();
 			Query.Connection = DbConnection;
 			DbConnection.Open();
+			StreamReader sr = null;
 			try
 			{
 				String sw;
@@ -90,7 +91,7 @@ namespace Belriren
 				int positionOfLess, positionOfGreater;
 				// Script rules: a statement ends when a line (after comment removal) ends with
 				// ";", and lines are joined with "\n". Text after the last ";" is never executed.
-				StreamReader sr = new StreamReader(Config.HomeDir+Config.DbScript);
+				sr = new StreamReader(Config.HomeDir+Config.DbScript);
 
 				while((sw = sr.ReadLine())!=null)
 				{
@@ -124,11 +125,11 @@ namespace Belriren
 					}
 
 				}
-
-				sr.Close();
 			}
 			finally
 			{
+				// The script is closed when a statement fails too.
+				if (sr != null) sr.Close();
 				DbConnection.Close();
 			}
 		}

@@ -563,6 +563,18 @@ namespace Belriren
 
 		protected override void Dispose(bool disposing)
 		{
+			if (disposing)
+			{
+				// The scanner, its driver and the prepared commands are released with the form.
+				if (Scanner!=null)
+				{
+					Scanner.ScanCompleteEvent -= new ScanCompleteEventHandler(ScannerPsion_ScanCompleteEvent);
+					Scanner.Dispose();
+					scannerServicesDriver.Dispose();
+				}
+				if (qUdajeOZbozi!=null) qUdajeOZbozi.Dispose();
+				if (qUdajeOMiste!=null) qUdajeOMiste.Dispose();
+			}
 			base.Dispose(disposing);
 		}
 
@@ -1654,15 +1666,22 @@ namespace Belriren
 				Tiskarna.InputLen=256;
 				Tiskarna.SThreshold=256;
 				Tiskarna.Open();
-				// The diacritics are stripped before the text is converted to bytes below.
-				Tisk=Uni.OdstranDiakritiku(Tisk);
-				// Each character becomes one byte through Convert.ToByte. A character above 255
-				// throws an OverflowException, so diacritics are removed first.
-				byte[] Data=new byte[Tisk.Length];
-				for (int i=0; i<Tisk.Length; i++) Data[i]=Convert.ToByte(Tisk[i]);
-				Tiskarna.Output=Data;
-				Tiskarna.Flush();
-				Tiskarna.Close();
+				try
+				{
+					// The diacritics are stripped before the text is converted to bytes below.
+					Tisk=Uni.OdstranDiakritiku(Tisk);
+					// Each character becomes one byte through Convert.ToByte. A character above 255
+					// throws an OverflowException, so diacritics are removed first.
+					byte[] Data=new byte[Tisk.Length];
+					for (int i=0; i<Tisk.Length; i++) Data[i]=Convert.ToByte(Tisk[i]);
+					Tiskarna.Output=Data;
+					Tiskarna.Flush();
+				}
+				finally
+				{
+					// The port is closed on an error too, or the next print could not open it.
+					Tiskarna.Close();
+				}
 				Uni.Nahlas("Konec tisku");
 			}
 			catch (Exception v)

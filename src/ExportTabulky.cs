@@ -99,6 +99,9 @@ namespace Belriren
 			}
 			finally
 			{
+				// The reader is closed on an error too; ZapisZaznamy closes it on success.
+				if ( qReader != null )
+					qReader.Close( );
 				Otok.Close( );
 			}
 			if (Vystup <= 0)
@@ -196,7 +199,13 @@ namespace Belriren
 					ZapisJednoPole( i, Vystup );
 
 			// Hash zaznamu je jeho dvojice int32
-			int		Hash	= Pamet.GetHashCode();
+			// It is computed from the record's null flags and bytes, so the same row always gives
+			// the same hash.
+			int		Hash	= 0;
+			foreach ( byte Bajt in NulovaPole )
+				Hash	= Hash * 31 + Bajt;
+			foreach ( byte Bajt in Pamet.ToArray() )
+				Hash	= Hash * 31 + Bajt;
 			aCil.Write( Hash );
 
 			// Priprav data pro zapis
@@ -458,12 +467,18 @@ namespace Belriren
 
 			// Projdi zdrojova data a ziskej je do meho seznamu
 			KlicHodnota	KH;
-			while ( Cursor.Read() )
+			try
 			{
-				KH		= new KlicHodnota( Cursor.GetString( 0 ), Cursor.GetInt32( 1 ) );
-				AktualniData.Add( KH );
+				while ( Cursor.Read() )
+				{
+					KH		= new KlicHodnota( Cursor.GetString( 0 ), Cursor.GetInt32( 1 ) );
+					AktualniData.Add( KH );
+				}
 			}
-			Cursor.Close();
+			finally
+			{
+				Cursor.Close();
+			}
 
 			// Prent do seznamu se provadi postupne, proto je potreba provest razeni
 			KlicHodnotaComparer		HudebniKomparator	= new KlicHodnotaComparer();
@@ -764,7 +779,7 @@ namespace Belriren
 				qInsert.Parameters.Add( DbPole[iPole], DbPoleTypy[iPole] );
 				qInsert.Parameters[i].Value	= DBNull.Value; // Bindovani hodnoty - bude se menit, bude nastavovana
 				if ( DbPoleTypy[ iPole ]	== SqlDbType.NVarChar )
-					qInsert.Parameters[i].Size	= 50;
+					qInsert.Parameters[i].Size	= 4000;		// Nejdelsi nvarchar, zadny text se neorizne
 			}
 			qInsert.Prepare();
 
@@ -777,7 +792,7 @@ namespace Belriren
 				qUpdate.Parameters.Add( DbPole[ iPole ], DbPoleTypy[ iPole ] );
 				qUpdate.Parameters[i].Value	= DBNull.Value; // Bindovani hodnoty - bude se menit, bude nastavovana
 				if ( DbPoleTypy[ iPole ]	== SqlDbType.NVarChar )
-					qUpdate.Parameters[i].Size	= 50;
+					qUpdate.Parameters[i].Size	= 4000;
 			}
 			qUpdate.Prepare();
 
@@ -788,7 +803,7 @@ namespace Belriren
 				qDelete.Parameters.Add( DbPole[ iPole ], DbPoleTypy[ iPole ] );
 				qDelete.Parameters[i].Value	= DBNull.Value;
 				if ( DbPoleTypy[ iPole ]	== SqlDbType.NVarChar )
-					qDelete.Parameters[i].Size	= 50;
+					qDelete.Parameters[i].Size	= 4000;
 			}
 			qDelete.Prepare();
 		}
@@ -923,7 +938,8 @@ namespace Belriren
 			string[]	Pole	= aKlic.Split( '|' );
 
 			for ( int i = 0; i < VstupniPoleIndexyKlicu.Length; i++ )
-				VstupniPoleData[ VstupniPoleIndexyKlicu[ i ] ]	= Convert.ChangeType( Pole[ i ], typeof( int ), null );
+				// Each part goes back to the type of its key field, which may be text or a date.
+				VstupniPoleData[ VstupniPoleIndexyKlicu[ i ] ]	= Convert.ChangeType( Pole[ i ], VstupniPoleData[ VstupniPoleIndexyKlicu[ i ] ].GetType(), null );
         }
 
 		// Funkce pro manipulaci v Db a na vstupu k dispozici

@@ -61,6 +61,8 @@ namespace Belriren
             LokaceDataSet.Clear();
             select.Fill(LokaceDataSet,"Lokace");
             grLokace.DataSource = LokaceDataSet.Tables["Lokace"];
+            select.SelectCommand.Dispose();
+            select.Dispose();
         }
 		/// <summary>
 		/// Clean up any resources being used.

@@ -571,6 +571,9 @@ namespace Belriren
 				// Jeste se musi zpracovat v obrazeném poradi
 				for (int i = SeznamImportovanych.Count-1; i>=0 ;i--) (SeznamImportovanych[i] as ImportTabulky).ProvedOdstraneni();
 
+				// The full-import flag is cleared only after a finished import, so a full import
+				// that failed is done in full again next time.
+				mUplnyImport.Checked=false;
 				Uni.Nahlas("Import dokončen.");
 
 			}
@@ -582,9 +585,6 @@ namespace Belriren
 			{
 				Uni.CrNormal();
 			}
-			// The full-import flag is cleared even when the import failed with an exception, so
-			// the next run is incremental unless the user ticks the menu item again.
-			mUplnyImport.Checked=false;
 		}
 
 		private void mOAplikaci_Click(object sender, System.EventArgs e)

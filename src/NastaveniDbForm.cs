@@ -154,8 +154,18 @@ namespace Belriren
 		private void bOK_Click(object sender, System.EventArgs e)
 		{
 			// Settings are saved before DialogResult is set, so an exception while saving leaves
-			// the dialog open.
-			ZapisNastaveni();
+			// the dialog open. A terminal number that is not a short whole number is reported.
+			try
+			{
+				ZapisNastaveni();
+			}
+			catch (Exception v) when (v is FormatException || v is OverflowException)
+			{
+				Uni.Nahlas("Číslo terminálu musí být celé číslo!");
+				eTerminal.Focus();
+				eTerminal.SelectAll();
+				return;
+			}
 			DialogResult = DialogResult.OK;
 		}
 

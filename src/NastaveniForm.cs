@@ -68,6 +68,10 @@ namespace Belriren
 		/// </summary>
 		protected override void Dispose( bool disposing )
 		{
+			if (disposing && inputPanel1 != null)
+			{
+				inputPanel1.Dispose();
+			}
 			base.Dispose( disposing );
 		}
 
@@ -530,6 +534,19 @@ namespace Belriren
 
 		private void bOK_Click(object sender, System.EventArgs e)
 		{
+			// Convert.ToUInt32 throws on empty, non-numeric, negative or too-large text. The speed
+			// is read first, so such a value is reported and nothing is changed or saved.
+			uint Rychlost;
+			try
+			{
+				Rychlost = Convert.ToUInt32(ePortTiskarnyRychlost.Text);
+			}
+			catch
+			{
+				Uni.Nahlas("Rychlost komunikace musí být číslo!");
+				return;
+			}
+
 			// Every text value is trimmed before it is stored, passwords included, so leading and
 			// trailing spaces never survive a save.
 			Config.Instance.WebServerIntranet = eWebServerIntranet.Text.Trim();
@@ -559,10 +576,7 @@ namespace Belriren
 			Config.Instance.PortTiskarny = ePortTiskarny.Text.Trim();
 			// -1 is stored when nothing is selected.
 			Config.Instance.PortTiskarnyRizeni = ePortTiskarnyRizeni.SelectedIndex;
-			// Convert.ToUInt32 throws on empty, non-numeric, negative or too-large text. That
-			// happens before UlozNastaveni, so nothing is saved and the dialog stays open, but the
-			// fields assigned above are already changed in Config.Instance.
-			Config.Instance.PortTiskarnyRychlost = Convert.ToUInt32(ePortTiskarnyRychlost.Text);
+			Config.Instance.PortTiskarnyRychlost = Rychlost;
 
       Config.Instance.ZasobaSpec1 = eZasobaSpec1.Checked;
       Config.Instance.ZasobaSpec2 = eZasobaSpec2.Checked;

@@ -247,6 +247,8 @@ namespace Belriren
 			// The table name "Odberat" must match SloupceGridu.MappingName, or the column style is
 			// not applied.
 			grOdberatele.DataSource = OdbDataSet.Tables["Odberat"];
+			SqlCeAdapter.SelectCommand.Dispose();
+			SqlCeAdapter.Dispose();
 		}
 
 		private void eHlKod_KeyPress(object sender, System.Windows.Forms.KeyPressEventArgs e)

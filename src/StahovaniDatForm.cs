@@ -188,8 +188,19 @@ namespace Belriren
 								using (System.IO.FileStream f=new System.IO.FileStream(cil,System.IO.FileMode.Create))
 								{
 									// The empty .flg file is created only after this download call
-									// returns.
-									Uni.HttpDownloadFileToStream(eZdroj.Text.Trim()+"/download-get.php?filename="+soubor,f);
+									// returns. A file that did not come whole is deleted: with the
+									// current time it would look newer than the server's copy and
+									// never be fetched again.
+									try
+									{
+										Uni.HttpDownloadFileToStream(eZdroj.Text.Trim()+"/download-get.php?filename="+soubor,f);
+									}
+									catch
+									{
+										f.Close();
+										System.IO.File.Delete(cil);
+										throw;
+									}
 									f.Close();
 									//vytvoř nulový flag soubor
                                     using (System.IO.FileStream fl=new System.IO.FileStream(cil+".flg",System.IO.FileMode.Create))

@@ -58,6 +58,12 @@ namespace Belriren
 		/// </summary>
 		protected override void Dispose( bool disposing )
 		{
+			// The scanner and its driver are released with the form.
+			if (disposing && Scanner!=null)
+			{
+				Scanner.Dispose();
+				scannerServicesDriver.Dispose();
+			}
 			base.Dispose( disposing );
 		}
 

@@ -38,34 +38,16 @@ namespace Belriren
 		{
 			decimal I;
 			decimal Z;
-			decimal ZavorkaReci;
 
 			// Desetinne místo se zaokrouhlí ve spravnì smìru
-			if (VstupSDph < 0)
-			{
-				ZavorkaReci = -0.0005M;
-			}
-			else
-			{
-				ZavorkaReci = 0.0005M;
-			}
-
 			// Vypočítáme DPH z částky s DHP
 			I = VstupSDph * this.fSazbaDphProcent / (100.0M + this.fSazbaDphProcent);
-			I = decimal.Round(I + ZavorkaReci,2);
+			I = decimal.Round(I,2,MidpointRounding.AwayFromZero);
 			Z = this.VstupSDph-I;
 			
 			// Vypočítáme DPH z částky bez DPH
 			this.fVystupDph = I + this.VstupBezDph* this.fSazbaDphProcent/100; 
-			if (this.fVystupDph < 0)
-			{
-				ZavorkaReci = -0.0005M;
-			}
-			else
-			{
-				ZavorkaReci = 0.0005M;
-			}
-			this.fVystupDph = decimal.Round(this.fVystupDph + ZavorkaReci,2);  
+			this.fVystupDph = decimal.Round(this.fVystupDph,2,MidpointRounding.AwayFromZero);  
 
 			// Přičteme rozdíl v kapce, kterou jsem seškrabal pod závorkou. 
 			this.fVystupBezDph = Z + this.VstupBezDph;

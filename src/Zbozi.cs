@@ -273,6 +273,8 @@ namespace Belriren
             ZasobaDataSet.Clear();
             mDataAdapter.Fill(ZasobaDataSet, "Zasoba");
             grZasoba.DataSource = ZasobaDataSet.Tables["Zasoba"];
+            mDataAdapter.SelectCommand.Dispose();
+            mDataAdapter.Dispose();
 
             }
             finally
@@ -621,6 +623,8 @@ namespace Belriren
             ZboziDataSet.Clear();
             mDataAdapter.Fill(ZboziDataSet, "Zbozi");
             grZbozi.DataSource = ZboziDataSet.Tables["Zbozi"];
+            mDataAdapter.SelectCommand.Dispose();
+            mDataAdapter.Dispose();
         }
 
         private void eHlKod_KeyPress(object sender, System.Windows.Forms.KeyPressEventArgs e)
@@ -652,8 +656,10 @@ namespace Belriren
 
         private void bOK_Click(object sender, System.EventArgs e)
         {
-            // The selected row is read in Zbozi_Closing, not here.
-            DialogResult = DialogResult.OK;
+            // The selected row is read in Zbozi_Closing, not here. With no rows nothing is
+            // selected and the dialog stays open.
+            if ((ZboziDataSet.Tables.Count > 0) && (grZbozi.CurrentRowIndex >= 0) && (ZboziDataSet.Tables[0].Rows.Count > 0))
+                DialogResult = DialogResult.OK;
         }
 
         private void Zbozi_Load(object sender, EventArgs e)

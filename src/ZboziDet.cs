@@ -145,6 +145,8 @@ namespace Belriren
 				ZboziDetDataSet.Clear();
 				da.Fill(ZboziDetDataSet, "ZboziDet");
 				grZboziDet.DataSource = ZboziDetDataSet.Tables["ZboziDet"];
+				da.SelectCommand.Dispose();
+				da.Dispose();
 			} finally {
 				Uni.CrNormal();
 			}

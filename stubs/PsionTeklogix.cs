@@ -17,7 +17,7 @@ namespace PsionTeklogix.Barcode
 		}
 	}
 
-	public class Scanner
+	public class Scanner : System.ComponentModel.Component
 	{
 		public ScannerServices.ScannerServicesDriver Driver;
 		public event ScanCompleteEventHandler ScanCompleteEvent;
@@ -34,7 +34,7 @@ namespace PsionTeklogix.Barcode
 
 namespace PsionTeklogix.Barcode.ScannerServices
 {
-	public class ScannerServicesDriver
+	public class ScannerServicesDriver : System.ComponentModel.Component
 	{
 		public bool ScanIndicator;
 		public bool ScanResult;

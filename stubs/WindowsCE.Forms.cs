@@ -2,7 +2,7 @@
 // program only makes one. This machine has a real keyboard.
 namespace Microsoft.WindowsCE.Forms
 {
-	public class InputPanel
+	public class InputPanel : System.ComponentModel.Component
 	{
 	}
 }

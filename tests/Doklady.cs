@@ -264,6 +264,15 @@ namespace Plantis.Tests
 				a.Klikni(a.Okno<Zasoba>(), "bOK");
 				Zapis(a, r, "1");
 				Assert.Equal(1, a.Pocet("Prodej2", "Radek=5 AND ZboziDetKod=22222 AND OdkudLokace=1 AND PartieKod=8"));
+				// A search that finds nothing: OK chooses nothing and the dialog stays open.
+				Kod(a, r, "xyz");
+				a.Cekej(() => zb.Visible);
+				// Mono's dialog keeps the answer of its last use; it is cleared to see the click's own.
+				a.V(() => zb.DialogResult = DialogResult.None);
+				a.Klikni(zb, "bOK");
+				Assert.Equal(DialogResult.None, a.V(() => zb.DialogResult));
+				a.Klikni(zb, "bStorno");
+				a.Cekej(() => !zb.Visible);
 				// A code that is not found: the message and no line.
 				Kod(a, r, "199999");
 				Assert.Equal("Zadaný kód nebyl nalezen v databázi!", a.Zprava("OK"));
@@ -454,13 +463,14 @@ namespace Plantis.Tests
 				File.WriteAllText(Path.Combine(Config.Instance.DownloadDir, "Prodej_B.txt"), "Dekujeme\r\n");
 				DokladRadkyForm r = NovyDoklad(a, "mProdejNovy");
 				Kod(a, r, "112345");
-				Zapis(a, r, "2", "10");
+				Zapis(a, r, "2", "10.13");
 				a.Klikni(r, "mTestTisku");
 				Assert.Equal("Konec tisku", a.Zprava("OK"));
 				string tisk = File.ReadAllText(tiskarna);
 				Assert.Contains("Doklad [P-1-0001]", tisk);
-				Assert.Contains("Cena celkem bez DPH:             20.00", tisk);
-				Assert.Contains(" A   21 %     20.00      4.20     24.20", tisk);
+				Assert.Contains("Cena celkem bez DPH:             20.26", tisk);
+				// 21 % of 20.26 is 4.2546, which rounds to 4.25.
+				Assert.Contains(" A   21 %     20.26      4.25     24.51", tisk);
 				Assert.Contains("Dekujeme", tisk);
 				Prerus(a, r);
 
@@ -488,6 +498,7 @@ namespace Plantis.Tests
 
 				// Two rates: 36.30 at 21 % and 20.11 at 12 % make 56.41, rounded to 56. The 21 % rate
 				// gets -0.41 × 36.30 / 56.41 = -0.26 of the difference, the last rate the other -0.15.
+				// The VAT in 20.11 at 12 % is 2.15464, which rounds to 2.15.
 				a.Vloz("SazbyDph", 2, 12, 0);
 				a.Vloz("Zbozi", 1, 33333, "Lilie", "Lilium", "LILI", 2, 0);
 				a.Vloz("ZboziDet", 1, 33333, 1, 33333, "50cm", 1, "", "", 18, 20.11, null, null, null, null, null, 3, 0);
@@ -504,7 +515,7 @@ namespace Plantis.Tests
 				Assert.Contains("Zaokrouhleni:                    -0.15 B", tisk);
 				Assert.Contains("Cena celkem vcetne DPH:          56.00", tisk);
 				Assert.Contains(" A   21 %     29.79      6.25     36.04", tisk);
-				Assert.Contains(" B   12 %     17.82      2.14     19.96", tisk);
+				Assert.Contains(" B   12 %     17.83      2.13     19.96", tisk);
 			}
 		}
 

@@ -97,6 +97,15 @@ namespace Plantis.Tests
 				a.Cekej(() => Log(a, f, "eLog").Contains("Staženo: 0 kB"));
 				Assert.Empty(Directory.GetFiles(stazeno, "*.flg"));
 				Assert.DoesNotContain("Pobocky.dat", Log(a, f, "eLog"));
+
+				// A listed file that the server then does not send (it leads out of its folder) is
+				// not kept, so a later run fetches it again.
+				File.WriteAllText(Path.Combine(s.Cil, "Zasoba.dat"), "jinde");
+				Process.Start("ln", "-s \"" + Path.Combine(s.Cil, "Zasoba.dat") + "\" \"" + Path.Combine(s.Zdroj, "Zasoba.dat") + "\"").WaitForExit();
+				a.Klikni(f, "bStart");
+				Assert.StartsWith("Chyba: System.Net.WebException", a.Zprava("OK"));
+				a.Cekej(() => Log(a, f, "eLog").Contains("Konec přenosu"));
+				Assert.False(File.Exists(Path.Combine(stazeno, "Zasoba.dat")));
 				Assert.Empty(a.Chyby);
 			}
 		}
@@ -229,6 +238,16 @@ namespace Plantis.Tests
 				Assert.Equal(1, a.Pocet("Prodej1", "Kod=2 AND Status=1"));
 				Assert.Equal(1, a.Pocet("Prodej2"));
 				Assert.Equal(1, a.Pocet("Prodej2", "Kod=2"));
+
+				// The same rows exported again give the same file: each record's hash comes from
+				// its content.
+				string prodej1 = Directory.GetFiles(Config.Instance.UploadDir, "*_Prodej1.dat").Single();
+				byte[] prvni = File.ReadAllBytes(prodej1);
+				foreach (string v in Directory.GetFiles(Config.Instance.UploadDir)) File.Delete(v);
+				a.Vloz("Prodej1", 1, 1, null, null, 1, 501, DateTime.Today, "Uzavřený", 2, 0, "n", null);
+				a.Klikni(a.Hlavni, "bExport");
+				a.Zprava("OK");
+				Assert.Equal(prvni, File.ReadAllBytes(Directory.GetFiles(Config.Instance.UploadDir, "*_Prodej1.dat").Single()));
 			}
 		}
 

@@ -92,15 +92,20 @@ namespace Plantis.Tests
 			using (Aplikace a = Aplikace.Spust())
 			{
 				string ini = File.ReadAllText(Config.CfgFile());
+				string server = Config.Instance.WebServerIntranet;
 				a.Klikni(a.Hlavni, "mNastaveniZakladni");
 				NastaveniForm f = a.Okno<NastaveniForm>();
-				a.V(() => Aplikace.Pole<TextBox>(f, "ePortTiskarnyRychlost").Text = "rychle");
+				a.V(() =>
+				{
+					Aplikace.Pole<TextBox>(f, "eWebServerIntranet").Text = "http://jinam/";
+					Aplikace.Pole<TextBox>(f, "ePortTiskarnyRychlost").Text = "rychle";
+				});
 				a.Klikni(f, "bOK");
-				a.Cekej(() => a.Chyby.Count > 0);
-				Assert.IsType<FormatException>(a.Chyby[0]);
+				Assert.Equal("Rychlost komunikace musí být číslo!", a.Zprava("OK"));
 				Assert.True(a.V(() => f.Visible));
 				Assert.Equal(ini, File.ReadAllText(Config.CfgFile()));
-				a.Chyby.Clear();
+				Assert.Equal(server, Config.Instance.WebServerIntranet);
+				Assert.Empty(a.Chyby);
 			}
 		}
 
@@ -138,9 +143,8 @@ namespace Plantis.Tests
 				NastaveniDbForm f = a.Okno<NastaveniDbForm>();
 				a.V(() => Aplikace.Pole<TextBox>(f, "eTerminal").Text = "dvanáct");
 				a.Klikni(f, "bOK");
-				a.Cekej(() => a.Chyby.Count > 0);
-				Assert.IsType<FormatException>(a.Chyby[0]);
-				a.Chyby.Clear();
+				Assert.Equal("Číslo terminálu musí být celé číslo!", a.Zprava("OK"));
+				Assert.Empty(a.Chyby);
 				Assert.True(a.V(() => f.Visible));
 				Assert.Equal(1, a.Pocet("ConfigLocal", "Terminal=1"));
 				Assert.Equal(1, a.V(() => (int)a.Db.Terminal));
