@@ -81,9 +81,9 @@ namespace Belriren
 		protected SqlCeCommand qUdajeOMiste = null;
 
 		/// <summary>
-		/// Builds the adapter for the document lines of the current document type. Types 1, 2 and 5
-		/// carry prices. Type 3 has a second quantity. Types 4 and 6 have only a quantity. Any
-		/// other type leaves the adapter with no commands.
+		/// Builds the adapter for the document lines of the current document type. Sales, orders and
+		/// offers carry prices. Stocktakes have a second quantity. Write-offs and issue slips have
+		/// only a quantity. Any other type leaves the adapter with no commands.
 		/// </summary>
 		protected void PripravDoklad2()
 		{
@@ -94,9 +94,9 @@ namespace Belriren
 			SqlCeParameter p;
 			switch (DruhDokladu)
 			{
-				case 1:
-				case 2:
-				case 5:
+				case Config.tdProdej:
+				case Config.tdObjednavka:
+				case Config.tdNabidka:
 				
 					// The table name is the type's base name plus "2" for lines. The header table
 					// uses "1".
@@ -170,7 +170,7 @@ namespace Belriren
 					}
 					break;
 				
-				case 3: 
+				case Config.tdInventura:
 
 					q = new SqlCeCommand(String.Format("SELECT\ta.Terminal,a.Kod, a.Radek, a.ZboziDetPobocka, a.ZboziDetKod, a.OdkudPobocka, a.OdkudLokace, a.PartiePobocka, a.PartieKod, a.Mnozstvi, a.Mnozstvi2, e.Nazev1, b.Velikost, c.Specifikace as Spec1, b.Spec2, b.Spec3, d.Zkratka as OdkudLokace2 FROM {0}2 a LEFT OUTER JOIN ZboziDet b on (b.Pobocka=a.ZboziDetPobocka)and(b.Kod=a.ZboziDetKod) LEFT OUTER JOIN SpecZbozi c on (c.Kod=b.Spec1) LEFT OUTER JOIN Lokace d on (d.Pobocka=a.OdkudPobocka)and(d.Kod=a.OdkudLokace) LEFT OUTER JOIN Zbozi e on (e.Pobocka=b.ZboziPobocka)and(e.Kod=b.ZboziKod) WHERE (a.Kod=?) ORDER BY a.Kod, a.Radek", UniDoklad.DruhDokladu2Tabulka(DruhDokladu)),MainForm.Hlavni.Db.Connection);
 					q.Parameters.Add("@Kod",System.Data.SqlDbType.Int,0,"Kod");
@@ -216,8 +216,8 @@ namespace Belriren
 					dDoklad2.DeleteCommand=q;
 				break;
 
-				case 4: 
-				case 6:
+				case Config.tdLikvidace:
+				case Config.tdVydejka:
 				q = new SqlCeCommand(String.Format("SELECT\ta.Terminal,a.Kod, a.Radek, a.ZboziDetPobocka, a.ZboziDetKod, a.OdkudPobocka, a.OdkudLokace, a.PartiePobocka, a.PartieKod, a.Mnozstvi, e.Nazev1, b.Velikost, c.Specifikace as Spec1, b.Spec2, b.Spec3, d.Zkratka as OdkudLokace2 FROM {0}2 a LEFT OUTER JOIN ZboziDet b on (b.Pobocka=a.ZboziDetPobocka)and(b.Kod=a.ZboziDetKod) LEFT OUTER JOIN SpecZbozi c on (c.Kod=b.Spec1) LEFT OUTER JOIN Lokace d on (d.Pobocka=a.OdkudPobocka)and(d.Kod=a.OdkudLokace) LEFT OUTER JOIN Zbozi e on (e.Pobocka=b.ZboziPobocka)and(e.Kod=b.ZboziKod) WHERE (a.Kod=?) ORDER BY a.Kod, a.Radek", UniDoklad.DruhDokladu2Tabulka(DruhDokladu)),MainForm.Hlavni.Db.Connection);
 				q.Parameters.Add("@Kod",System.Data.SqlDbType.Int,0,"Kod");
 				q.UpdatedRowSource=UpdateRowSource.Both;
@@ -274,9 +274,9 @@ namespace Belriren
 
 				switch (DruhDokladu)
 				{
-					case 1:
-					case 2:
-					case 5:
+					case Config.tdProdej:
+					case Config.tdObjednavka:
+					case Config.tdNabidka:
 						try
 						{
 							// UpravovanyRadek above 0 is the number of the line being edited. 0 or
@@ -373,9 +373,9 @@ namespace Belriren
 						}
 						break;
 
-					case 3: 
-					case 4:
-					case 6: 
+					case Config.tdInventura:
+					case Config.tdLikvidace:
+					case Config.tdVydejka:
 						try
 						{
 							if (UpravovanyRadek>0)
@@ -393,8 +393,8 @@ namespace Belriren
 										r["PartieKod"]=AktPartieKod;
 										r["Mnozstvi"]=Convert.ToDecimal(this.eMnozstvi.Text);
 										// The second quantity is reset to zero whenever a line of
-										// document type 3 is saved.
-										if (DruhDokladu==3) r["Mnozstvi2"]=Convert.ToDecimal(0);
+										// a stocktake is saved.
+										if (DruhDokladu==Config.tdInventura) r["Mnozstvi2"]=Convert.ToDecimal(0);
 										r["Nazev1"]=this.lZbozi.Text;
 										r["Velikost"]=this.lVelikost.Text;
 										r["Spec1"]=this.lSpec1.Text;
@@ -427,7 +427,7 @@ namespace Belriren
 									r["PartiePobocka"]=AktPartiePobocka;
 									r["PartieKod"]=AktPartieKod;
 									r["Mnozstvi"]=Convert.ToDecimal(this.eMnozstvi.Text);
-									if (DruhDokladu==3) r["Mnozstvi2"]=Convert.ToDecimal(0);
+									if (DruhDokladu==Config.tdInventura) r["Mnozstvi2"]=Convert.ToDecimal(0);
 									r["Nazev1"]=this.lZbozi.Text;
 									r["Velikost"]=this.lVelikost.Text;
 									r["Spec1"]=this.lSpec1.Text;
@@ -463,9 +463,9 @@ namespace Belriren
 
 		protected void NastavUdajePodleRadku(DataRow aRadek, decimal UpravaMnozstvi)
 		{
-			// Types 3, 4 and 6 have no price column, so the price field is filled only for the
-			// other types.
-			if (DruhDokladu!=3 & DruhDokladu!=4 & DruhDokladu!=6) this.eCena.Text=Convert.ToString((Decimal)aRadek["JednCena"]);
+			// Stocktakes, write-offs and issue slips have no price column, so the price field is
+			// filled only for the other types.
+			if (DruhDokladu!=Config.tdInventura & DruhDokladu!=Config.tdLikvidace & DruhDokladu!=Config.tdVydejka) this.eCena.Text=Convert.ToString((Decimal)aRadek["JednCena"]);
 			// UpravaMnozstvi is added to the stored quantity. HledejKod passes 1 for a repeated
 			// scan and the grid passes 0.
 			this.eMnozstvi.Text=Convert.ToString((Decimal)aRadek["Mnozstvi"]+UpravaMnozstvi);
@@ -490,9 +490,9 @@ namespace Belriren
 
 		private void PovolOvladaciPrvky()
 		{
-			// Types 3, 4 and 6 have no price, so the price field and the total are hidden or
-			// disabled.
-			bool GVisible = DruhDokladu!=3 & DruhDokladu!=4 & DruhDokladu!=6;
+			// Stocktakes, write-offs and issue slips have no price, so the price field and the
+			// total are hidden or disabled.
+			bool GVisible = DruhDokladu!=Config.tdInventura & DruhDokladu!=Config.tdLikvidace & DruhDokladu!=Config.tdVydejka;
 
 			this.eCena.Visible=GVisible;
 			this.eCena.Enabled=GVisible;
@@ -1253,7 +1253,7 @@ namespace Belriren
 			SloupceGridu.MappingName="Doklad2";
 			SloupceGridu.GridColumnStyles.Add(Uni.NewGridColumn("Radek", "Ř.", 16));
 			SloupceGridu.GridColumnStyles.Add(Uni.NewGridColumn("Mnozstvi", "Množ.", 24));
-			if (DruhDokladu!=3 & DruhDokladu!=4 & DruhDokladu!=6)
+			if (DruhDokladu!=Config.tdInventura & DruhDokladu!=Config.tdLikvidace & DruhDokladu!=Config.tdVydejka)
 			{
 				SloupceGridu.GridColumnStyles.Add(Uni.NewGridColumn("JednCena", "Cena", 35));
 				SloupceGridu.GridColumnStyles.Add(Uni.NewGridColumn("Popis", "Popis", 120));
@@ -1480,8 +1480,8 @@ namespace Belriren
 						// The free number is written back as used before it is stored on the
 						// header. This way a later print reuses the stored receipt number and does
 						// not take a new one.
-						int Poradi=MainForm.Hlavni.Db.ZjistiVolneCisloDokladu(100, MainForm.Hlavni.Db.Terminal);
-						MainForm.Hlavni.Db.ZapisPouziteCisloDokladu(100, MainForm.Hlavni.Db.Terminal, Poradi);
+						int Poradi=MainForm.Hlavni.Db.ZjistiVolneCisloDokladu(Config.tdDProdej, MainForm.Hlavni.Db.Terminal);
+						MainForm.Hlavni.Db.ZapisPouziteCisloDokladu(Config.tdDProdej, MainForm.Hlavni.Db.Terminal, Poradi);
 						// The receipt number is the two-digit year, the branch as 00, the terminal
 						// as 00 and the sequence as 0000. Example: year 2024, branch 3, terminal 7
 						// and sequence 42 give "240307" followed by "0042". A sequence above 9999

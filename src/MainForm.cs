@@ -782,14 +782,13 @@ namespace Belriren
 		{
 			try
 			{
-				PripravHlavickuDokladu("Prodej",1);
+				PripravHlavickuDokladu("Prodej",Config.tdProdej);
 				if (fDokladHlavicka.ShowDialog()==DialogResult.OK)
 				{
-					// The document kind codes used throughout are 1 sale, 2 order, 3 stocktake, 4
-					// write-off, 5 offer and 6 issue slip. The header row is created only after
-					// the user confirms the header dialog with OK.
-					Db.VytvorDoklad(1,Hlavni.Db.Terminal,fDokladHlavicka);
-					PripravRadkyDokladu("Prodej",1,fDokladHlavicka.CisloDokladu);
+					// The header row is created only after the user confirms the header dialog
+					// with OK.
+					Db.VytvorDoklad(Config.tdProdej,Hlavni.Db.Terminal,fDokladHlavicka);
+					PripravRadkyDokladu("Prodej",Config.tdProdej,fDokladHlavicka.CisloDokladu);
 					fDokladRadky.ShowDialog();
 				}
 			}
@@ -803,11 +802,11 @@ namespace Belriren
 		{
 			try
 			{
-				PripravHlavickuDokladu("Objednávka",2);
+				PripravHlavickuDokladu("Objednávka",Config.tdObjednavka);
 				if (fDokladHlavicka.ShowDialog()==DialogResult.OK)
 				{
-					Db.VytvorDoklad(2,Hlavni.Db.Terminal,fDokladHlavicka);
-					PripravRadkyDokladu("Objednávka",2,fDokladHlavicka.CisloDokladu);
+					Db.VytvorDoklad(Config.tdObjednavka,Hlavni.Db.Terminal,fDokladHlavicka);
+					PripravRadkyDokladu("Objednávka",Config.tdObjednavka,fDokladHlavicka.CisloDokladu);
 					fDokladRadky.ShowDialog();
 				}
 			}
@@ -915,10 +914,10 @@ namespace Belriren
 		{
 			try
 			{
-				PripravPrerusenyDoklad("Přerušené prodeje",1);
+				PripravPrerusenyDoklad("Přerušené prodeje",Config.tdProdej);
 				if (fDokladPreruseny.ShowDialog()==DialogResult.OK)
 				{
-					PripravRadkyDokladu("Prodej",1,fDokladPreruseny.vyb_Kod);
+					PripravRadkyDokladu("Prodej",Config.tdProdej,fDokladPreruseny.vyb_Kod);
 					fDokladRadky.ShowDialog();
 				}
 			}
@@ -932,10 +931,10 @@ namespace Belriren
 		{
 			try
 			{
-				PripravPrerusenyDoklad("Přerušené objednávky",2);
+				PripravPrerusenyDoklad("Přerušené objednávky",Config.tdObjednavka);
 				if (fDokladPreruseny.ShowDialog()==DialogResult.OK)
 				{
-					PripravRadkyDokladu("Objednávka",2,fDokladPreruseny.vyb_Kod);
+					PripravRadkyDokladu("Objednávka",Config.tdObjednavka,fDokladPreruseny.vyb_Kod);
 					fDokladRadky.ShowDialog();
 				}
 			}
@@ -990,11 +989,11 @@ namespace Belriren
 		{
 			try
 			{
-				PripravHlavickuDokladu("Inventura",3);
+				PripravHlavickuDokladu("Inventura",Config.tdInventura);
 				if (fDokladHlavicka.ShowDialog()==DialogResult.OK)
 				{
-					Db.VytvorDoklad(3,Hlavni.Db.Terminal,fDokladHlavicka);
-					PripravRadkyDokladu("Inventura",3,fDokladHlavicka.CisloDokladu);
+					Db.VytvorDoklad(Config.tdInventura,Hlavni.Db.Terminal,fDokladHlavicka);
+					PripravRadkyDokladu("Inventura",Config.tdInventura,fDokladHlavicka.CisloDokladu);
 					fDokladRadky.ShowDialog();
 				}
 			}
@@ -1037,10 +1036,10 @@ namespace Belriren
 		{
 			try
 			{
-				PripravPrerusenyDoklad("Přerušené inventury",3);
+				PripravPrerusenyDoklad("Přerušené inventury",Config.tdInventura);
 				if (fDokladPreruseny.ShowDialog()==DialogResult.OK)
 				{
-					PripravRadkyDokladu("Inventura",3,fDokladPreruseny.vyb_Kod);
+					PripravRadkyDokladu("Inventura",Config.tdInventura,fDokladPreruseny.vyb_Kod);
 					fDokladRadky.ShowDialog();
 				}
 			}
@@ -1054,11 +1053,11 @@ namespace Belriren
 		{
 			try
 			{
-				PripravHlavickuDokladu("Likvidace",4);
+				PripravHlavickuDokladu("Likvidace",Config.tdLikvidace);
 				if (fDokladHlavicka.ShowDialog()==DialogResult.OK)
 				{
-					Db.VytvorDoklad(4,Hlavni.Db.Terminal,fDokladHlavicka);
-					PripravRadkyDokladu("Likvidace",4,fDokladHlavicka.CisloDokladu);
+					Db.VytvorDoklad(Config.tdLikvidace,Hlavni.Db.Terminal,fDokladHlavicka);
+					PripravRadkyDokladu("Likvidace",Config.tdLikvidace,fDokladHlavicka.CisloDokladu);
 					fDokladRadky.ShowDialog();
 				}
 			}
@@ -1072,10 +1071,10 @@ namespace Belriren
 		{
 			try
 			{
-				PripravPrerusenyDoklad("Přerušené likvidace",4);
+				PripravPrerusenyDoklad("Přerušené likvidace",Config.tdLikvidace);
 				if (fDokladPreruseny.ShowDialog()==DialogResult.OK)
 				{
-					PripravRadkyDokladu("Likvidace",4,fDokladPreruseny.vyb_Kod);
+					PripravRadkyDokladu("Likvidace",Config.tdLikvidace,fDokladPreruseny.vyb_Kod);
 					fDokladRadky.ShowDialog();
 				}
 			}
@@ -1089,11 +1088,11 @@ namespace Belriren
 		{
 			try
 			{
-				PripravHlavickuDokladu("Nabídka",5);
+				PripravHlavickuDokladu("Nabídka",Config.tdNabidka);
 				if (fDokladHlavicka.ShowDialog()==DialogResult.OK)
 				{
-					Db.VytvorDoklad(5,Hlavni.Db.Terminal,fDokladHlavicka);
-					PripravRadkyDokladu("Nabídka",5,fDokladHlavicka.CisloDokladu);
+					Db.VytvorDoklad(Config.tdNabidka,Hlavni.Db.Terminal,fDokladHlavicka);
+					PripravRadkyDokladu("Nabídka",Config.tdNabidka,fDokladHlavicka.CisloDokladu);
 					fDokladRadky.ShowDialog();
 				}
 			}
@@ -1107,10 +1106,10 @@ namespace Belriren
 		{
 			try
 			{
-				PripravPrerusenyDoklad("Přerušené nabídky",5);
+				PripravPrerusenyDoklad("Přerušené nabídky",Config.tdNabidka);
 				if (fDokladPreruseny.ShowDialog()==DialogResult.OK)
 				{
-					PripravRadkyDokladu("Nabídka",5,fDokladPreruseny.vyb_Kod);
+					PripravRadkyDokladu("Nabídka",Config.tdNabidka,fDokladPreruseny.vyb_Kod);
 					fDokladRadky.ShowDialog();
 				}
 			}
@@ -1128,12 +1127,12 @@ namespace Belriren
 		{
 			try
 			{
-				PripravHlavickuDokladu("Prodej",1);
+				PripravHlavickuDokladu("Prodej",Config.tdProdej);
 				fDokladHlavicka.PovolMaloobchodni(true);
 				if (fDokladHlavicka.ShowDialog()==DialogResult.OK)
 				{
-					Db.VytvorDoklad(1,Hlavni.Db.Terminal,fDokladHlavicka);
-					PripravRadkyDokladu("Prodej",1,fDokladHlavicka.CisloDokladu);
+					Db.VytvorDoklad(Config.tdProdej,Hlavni.Db.Terminal,fDokladHlavicka);
+					PripravRadkyDokladu("Prodej",Config.tdProdej,fDokladHlavicka.CisloDokladu);
 					fDokladRadky.ShowDialog();
 				}
 			}
@@ -1157,11 +1156,11 @@ namespace Belriren
 		{
 			try
 			{
-				PripravHlavickuDokladu("Vydejka",6);
+				PripravHlavickuDokladu("Vydejka",Config.tdVydejka);
 				if (fDokladHlavicka.ShowDialog()==DialogResult.OK)
 				{
-					Db.VytvorDoklad(6,Hlavni.Db.Terminal,fDokladHlavicka);
-					PripravRadkyDokladu("Vydejka",6,fDokladHlavicka.CisloDokladu);
+					Db.VytvorDoklad(Config.tdVydejka,Hlavni.Db.Terminal,fDokladHlavicka);
+					PripravRadkyDokladu("Vydejka",Config.tdVydejka,fDokladHlavicka.CisloDokladu);
 					fDokladRadky.ShowDialog();
 				}
 			}
@@ -1175,10 +1174,10 @@ namespace Belriren
 		{
 			try
 			{
-				PripravPrerusenyDoklad("Přerušené výdejky",6);
+				PripravPrerusenyDoklad("Přerušené výdejky",Config.tdVydejka);
 				if (fDokladPreruseny.ShowDialog()==DialogResult.OK)
 				{
-					PripravRadkyDokladu("Vydejka",6,fDokladPreruseny.vyb_Kod);
+					PripravRadkyDokladu("Vydejka",Config.tdVydejka,fDokladPreruseny.vyb_Kod);
 					fDokladRadky.ShowDialog();
 				}
 			}
