@@ -225,20 +225,20 @@ namespace Belriren
 
 			switch ( Pole.Typ )
 			{
-				// Numeric type codes come from Uni.DbNazevTypuPole2InterniTyp; every code without
-				// its own case, including 4 and 6, is written as a length-prefixed string.
-				case ( 1 ):
+				// Type codes come from Uni.DbNazevTypuPole2InterniTyp; every code without its own
+				// case, including ftbString and ftbBinary, is written as a length-prefixed string.
+				case Uni.ftbSmallint:
 					aCil.Write( qReader.GetInt16( Pole.Poradi ) );
 					break;
-				case ( 2 ):
+				case Uni.ftbInteger:
 					aCil.Write( qReader.GetInt32( Pole.Poradi ) );
 					break;
-				case ( 3 ):
+				case Uni.ftbDouble:
 					// Decimal is stored as a double, so values beyond double precision lose
 					// digits; the importer converts back to decimal.
 					aCil.Write( Convert.ToDouble( qReader.GetDecimal( Pole.Poradi ) ) );
 					break;
-				case ( 5 ):
+				case Uni.ftbDateTime:
 					DateTime	Datum = qReader.GetDateTime( Pole.Poradi );
 					// Dates travel as raw tick counts, with no time zone information.
 					long LDatum	= Datum.Ticks;
@@ -527,22 +527,22 @@ namespace Belriren
 			for ( int i = 0; i < VstupniPolePocetCelkem; i++  )
 				switch ( VstupniPoleTypy[ i ] )
 				{
-					case ( 1 ):
+					case Uni.ftbSmallint:
 						VstupniPoleData[ i ]	= (Int16)0;
 						break;
-					case ( 2 ):
+					case Uni.ftbInteger:
 						VstupniPoleData[ i ]	= 0;
 						break;
-					case ( 3 ):
+					case Uni.ftbDouble:
 						VstupniPoleData[ i ]	= 0.0;
 						break;
-					case ( 4 ):
+					case Uni.ftbString:
 						VstupniPoleData[ i ]	= "";
 						break;
-					case ( 5 ):
+					case Uni.ftbDateTime:
 						VstupniPoleData[ i ]	= new DateTime();
 						break;
-					case ( 6 ):
+					case Uni.ftbBinary:
 						VstupniPoleData[ i ]	= "";
 						break;
 					default:
@@ -842,19 +842,19 @@ namespace Belriren
 			long		MyTimeTicks;
 			switch ( aTyp )
 			{
-				case ( 1 ):
+				case Uni.ftbSmallint:
 					aVystup	= Reader.ReadInt16();
 					break;
-				case ( 2 ):
+				case Uni.ftbInteger:
 					aVystup	= Reader.ReadInt32();
 					break;
-				case ( 3 ):
+				case Uni.ftbDouble:
 					aVystup	= Convert.ToDecimal( Reader.ReadDouble() );
 					break;
-				case ( 4 ):
+				case Uni.ftbString:
 					aVystup	= Reader.ReadString();
 					break;
-				case ( 5 ):
+				case Uni.ftbDateTime:
 					MyTimeTicks	= Reader.ReadInt64();
 					// Tick counts below this bound are raised to it, so any smaller date read from
 					// the file becomes that minimum date.
@@ -863,7 +863,7 @@ namespace Belriren
 					else
 						aVystup	= new DateTime( MyTimeTicks );
 					break;
-				case (6):
+				case Uni.ftbBinary:
 					aVystup	= Reader.ReadString();
 					break;
 				default:

@@ -129,7 +129,7 @@ namespace Belriren
 
 		/// <summary>
 		/// Numeric columns map to the internal double type. An unknown type shows a warning and
-		/// returns 0, the value of ftbUnknown.
+		/// returns ftbUnknown.
 		/// </summary>
 		public static short DbTypPole2InterniTyp(SqlDbType aTyp)
 		{
@@ -143,7 +143,7 @@ namespace Belriren
 			else
 			{
 				MessageBox.Show("Neznámý datový typ",Convert.ToString (aTyp),MessageBoxButtons.OK,MessageBoxIcon.Warning,MessageBoxDefaultButton.Button1);
-				return 0;					
+				return ftbUnknown;					
 			}
 		}
 
