@@ -24,11 +24,11 @@ namespace Belriren
 			// Required for Windows Form Designer support
 			//
 			InitializeComponent();
-			eVerze.Text = "1.12";
-			eDatum.Text = "27.8.2015";
+			eVerze.Text = Config.Verze;
+			eDatum.Text = Config.VerzeDatum;
 			// The IP address is read once when the form is constructed, not each time it is shown.
 			eAdresa.Text = Uni.ZjistiIpAdresu();
-			eCopyright.Text = "(C) Belriren, 2005, 2015";
+			eCopyright.Text = Config.Copyright;
 		}
 
 		/// <summary>

@@ -159,7 +159,7 @@ namespace Belriren
 				eLog.SelectionStart = eLog.Text.Length;
 				eLog.ScrollToCaret();
 				// The caption changes to "Zavřít", but the button still returns Cancel.
-				bStorno.Text = "Zavřít";
+				bStorno.Text = Config.xxZavrit;
 				bStorno.Focus();
 			}
 			finally

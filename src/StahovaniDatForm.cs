@@ -243,7 +243,7 @@ namespace Belriren
 				eLog.SelectionStart=eLog.Text.Length;
 				eLog.ScrollToCaret();
 
-				bStorno.Text="Zavřít";
+				bStorno.Text=Config.xxZavrit;
 				bStorno.Focus();
 
 				#endregion
