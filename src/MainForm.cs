@@ -234,7 +234,7 @@ namespace Belriren
 			// mMaloProdejNovy
 			// 
 			this.mMaloProdejNovy.Text = "Nový maloprodej";
-			this.mMaloProdejNovy.Click += new System.EventHandler(this.menuItem5_Click);
+			this.mMaloProdejNovy.Click += new System.EventHandler(this.mMaloProdejNovy_Click);
 			// 
 			// mProdejPreruseny
 			// 
@@ -736,7 +736,7 @@ namespace Belriren
 
 			fDokladHlavicka.Nastav(aNadpisOkna, aDruhDokladu);
 			// The standard path always turns retail off, since the form is reused; only
-			// menuItem5_Click enables it again afterwards.
+			// mMaloProdejNovy_Click enables it again afterwards.
 			fDokladHlavicka.PovolMaloobchodni(false);  // standardni pouziti metody PripravHlavickuDokladu, nesmi se tedy ve formulari povolit maloobchodni prodej 
 		}
 
@@ -826,7 +826,7 @@ namespace Belriren
 			{
 				case 0: mProdejNovy_Click(sender,e); break;
 				case 1: mObjednavkaNova_Click(sender,e); break;
-				case 2: menuItem5_Click(sender, e); break;
+				case 2: mMaloProdejNovy_Click(sender, e); break;
 			}
 		}
 
@@ -1123,7 +1123,7 @@ namespace Belriren
 		/// Retail sale: this is the same flow as a new sale (kind 1), except that retail is enabled
 		/// after PripravHlavickuDokladu has disabled it.
 		/// </summary>
-		private void menuItem5_Click(object sender, System.EventArgs e)
+		private void mMaloProdejNovy_Click(object sender, System.EventArgs e)
 		{
 			try
 			{
