@@ -197,10 +197,10 @@ namespace Belriren
 		/// </summary>
 		protected void VyhledejOdberatele()
 		{
-			// IPobocka and IKod store the position of each parameter. SQL CE binds "?" by
+			// IndKod and IndJmeno store the position of each parameter. SQL CE binds "?" by
 			// position, so parameters must be added in the same order as their conditions. Callers
 			// search only after MaCoHledat succeeds, so at least one condition is present.
-			int IPobocka = -1, IKod = -1;
+			int IndKod = -1, IndJmeno = -1;
 			int ParCount = 0;
 			StringBuilder commandText = new StringBuilder("SELECT a.Pobocka, a.Kod, a.Jmeno1, a.Jmeno2, a.HlKod, a.Ulice, a.Psc, a.Mesto FROM Odberat a WHERE ");
 			string Podminka = "";
@@ -209,13 +209,13 @@ namespace Belriren
 			if (CastSQLHledaj != "")
 			{ 
 				Uni.PridejPodminku(ref Podminka, "a.HlKod LIKE ?");
-				IPobocka = ParCount++;
+				IndKod = ParCount++;
 			}
 			CastSQLHledaj = eHlJmeno.Text.Trim();
 			if (CastSQLHledaj != "")
 			{ 
 				Uni.PridejPodminku(ref Podminka, "a.Jmeno1 LIKE ?");
-				IKod = ParCount++;
+				IndJmeno = ParCount++;
 			}
 			// uzavrit filtr
 			commandText.Append(Podminka);
@@ -224,18 +224,18 @@ namespace Belriren
 
             SqlCeDataAdapter SqlCeAdapter = new SqlCeDataAdapter(commandText.ToString(), MainForm.Hlavni.Db.Connection);
 
-			if (IPobocka >= 0)
+			if (IndKod >= 0)
 			{ 
 				SqlCeAdapter.SelectCommand.Parameters.Add("@HlKod", System.Data.SqlDbType.NVarChar, 10, "HlKod");
 				// The code is matched as a prefix ("ab" becomes "AB%"); the name is matched
 				// anywhere ("nov" becomes "%NOV%").
-				SqlCeAdapter.SelectCommand.Parameters[IPobocka].Value = eHlKod.Text.Trim().ToUpper() + "%";
+				SqlCeAdapter.SelectCommand.Parameters[IndKod].Value = eHlKod.Text.Trim().ToUpper() + "%";
 			}
 			
-			if (IKod >= 0)
+			if (IndJmeno >= 0)
 			{ 
 				SqlCeAdapter.SelectCommand.Parameters.Add("@HlJmeno", System.Data.SqlDbType.NVarChar, 500, "HlJmeno");
-				SqlCeAdapter.SelectCommand.Parameters[IKod].Value = "%" + eHlJmeno.Text.Trim().ToUpper() + "%";
+				SqlCeAdapter.SelectCommand.Parameters[IndJmeno].Value = "%" + eHlJmeno.Text.Trim().ToUpper() + "%";
 			}
 
 			
