@@ -73,13 +73,13 @@ namespace Belriren
 			string whereklausule=string.Format(" WHERE (a.Terminal={0})and(a.Kod={1})",MainForm.Hlavni.Db.Terminal,aCisloDokladu);
 			// A row counts toward trolleys only when both load ratios are present and positive.
 			// The count of left-out rows uses the negation of this same condition.
-			string nezapocitat="(c.NalozeniCCPlata>0)and(c.NalozeniCCPlata IS NOT NULL)and(b.NalozeniCCVoziku>0)and(b.NalozeniCCVoziku IS NOT NULL)";
+			string zapocitat="(c.NalozeniCCPlata>0)and(c.NalozeniCCPlata IS NOT NULL)and(b.NalozeniCCVoziku>0)and(b.NalozeniCCVoziku IS NOT NULL)";
 			string tabulka=UniDoklad.DruhDokladu2Tabulka(aDruhDokladu);
 
 			//získej informace o vozících
 			sql="SELECT CONVERT(numeric(14,4),SUM(a.Mnozstvi*b.NalozeniCCVoziku/c.NalozeniCCPlata)) FROM "+tabulka + "2 a " +
 				 " LEFT OUTER JOIN ZboziDet b on (b.Pobocka=a.ZboziDetPobocka)and(b.Kod=a.ZboziDetKod)" +
-				 " LEFT OUTER JOIN SpecZbozi c on (c.Kod=b.Spec1)" + whereklausule+ "and"+nezapocitat;
+				 " LEFT OUTER JOIN SpecZbozi c on (c.Kod=b.Spec1)" + whereklausule+ "and"+zapocitat;
 			// Each row adds quantity × NalozeniCCVoziku / NalozeniCCPlata, and the sum is then
 			// divided by 100. For example, 50 × 20 / 10 = 100, which is shown as 1.00.
 			decimal vozik = MainForm.Hlavni.Db.QueryDecimal(sql)/100;
@@ -87,7 +87,7 @@ namespace Belriren
 			//získej informace o nezapocitane
 			sql="SELECT CONVERT(integer,COUNT(a.Kod)) FROM "+tabulka + "2 a " +
 				" LEFT OUTER JOIN ZboziDet b on (b.Pobocka=a.ZboziDetPobocka)and(b.Kod=a.ZboziDetKod)" +
-				" LEFT OUTER JOIN SpecZbozi c on (c.Kod=b.Spec1)" + whereklausule + "and(not("+nezapocitat+"))";
+				" LEFT OUTER JOIN SpecZbozi c on (c.Kod=b.Spec1)" + whereklausule + "and(not("+zapocitat+"))";
 			int chybne = MainForm.Hlavni.Db.QueryInt(sql);
     
 			//získej hodnotu dokladu
