@@ -79,10 +79,10 @@ namespace Belriren
 			ExportovanaPole			= new ArrayList( );
 			// CreateNew throws if the file already exists, so an earlier export is never
 			// overwritten.
-			Stream	Otok = new FileStream( JmenoSouboru, FileMode.CreateNew );
+			Stream	Proud = new FileStream( JmenoSouboru, FileMode.CreateNew );
 			try
 			{
-				fVystup	= new MyBinaryWriter( Otok );
+				fVystup	= new MyBinaryWriter( Proud );
 
 				// Priprav Sql
 				PripravSql();
@@ -102,7 +102,7 @@ namespace Belriren
 				// The reader is closed on an error too; ZapisZaznamy closes it on success.
 				if ( qReader != null )
 					qReader.Close( );
-				Otok.Close( );
+				Proud.Close( );
 			}
 			if (Vystup <= 0)
 				File.Delete( JmenoSouboru );
@@ -481,9 +481,8 @@ namespace Belriren
 			}
 
 			// Prent do seznamu se provadi postupne, proto je potreba provest razeni
-			KlicHodnotaComparer		HudebniKomparator	= new KlicHodnotaComparer();
 			// BinarySearch in StavAktualnihoZaznamu needs the list sorted with the same comparer.
-			AktualniData.Sort( HudebniKomparator );
+			AktualniData.Sort( Comparer );
 		}
 
 		// Funkce pro cteni komponent ze vstupu
@@ -947,14 +946,14 @@ namespace Belriren
 
 		protected	int StavAktualnihoZaznamu( ref bool Existuje, ref bool ShodujeSe )
 		{
-			KlicHodnota	Pokoj	= new KlicHodnota( SestavAktualniKlic(), VstupniHash );
+			KlicHodnota	Hledany	= new KlicHodnota( SestavAktualniKlic(), VstupniHash );
 
 			// Zkontroluj zda je ve vstupnich datech s nasim klicem shoda
-			int	Pozice	= AktualniData.BinarySearch( 0, AktualniData.Count, Pokoj, Comparer );
+			int	Pozice	= AktualniData.BinarySearch( 0, AktualniData.Count, Hledany, Comparer );
 
 			Existuje	= ( Pozice >= 0 );
 			if ( Existuje )
-				ShodujeSe	= Pokoj.Hodnota.Equals( ( AktualniData[Pozice] as KlicHodnota ).Hodnota );
+				ShodujeSe	= Hledany.Hodnota.Equals( ( AktualniData[Pozice] as KlicHodnota ).Hodnota );
 			else
 				ShodujeSe	= false;
 
@@ -1073,7 +1072,7 @@ namespace Belriren
 			if ( ! File.Exists( JmenoSouboru ) )
 				return;
 
-			Stream	Otok = new FileStream( JmenoSouboru, FileMode.Open );
+			Stream	Proud = new FileStream( JmenoSouboru, FileMode.Open );
 			try
 			{
 				Uni.DebugInfo( "{0}", DateTime.Now );
@@ -1081,7 +1080,7 @@ namespace Belriren
 				NactiDataZDatabaze();
 				// Otevri vstupni soubor
 
-				Reader					= new MyBinaryReader( Otok );
+				Reader					= new MyBinaryReader( Proud );
 
 				// Nacti verzi datoveho souboru, prizpusob se mu
 				NactiVerzi();
@@ -1167,7 +1166,7 @@ namespace Belriren
 
 			finally
 			{
-				Otok.Close( );
+				Proud.Close( );
 			}
 		}
 	}
