@@ -293,9 +293,9 @@ namespace Belriren
 					DialogResult = DialogResult.OK;
 				}
 			}
-			catch (Exception _audituj)
+			catch (Exception ex)
 			{
-				Uni.Nahlas(_audituj.ToString());
+				Uni.Nahlas(ex.ToString());
 			}
 		}
 

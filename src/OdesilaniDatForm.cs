@@ -139,12 +139,12 @@ namespace Belriren
 						eLog.ScrollToCaret();
 					}
 				}
-				catch (Exception _audituj)
+				catch (Exception ex)
 				{
 					// An exception stops the remaining files; the totals count only the files
 					// handled before it.
-					eLog.Text += _audituj.ToString() + "\r\n";
-					Uni.Nahlas($"Chyba: {_audituj}");
+					eLog.Text += ex.ToString() + "\r\n";
+					Uni.Nahlas($"Chyba: {ex}");
 				}
 				eLog.Text += "---\r\n";
 				if (OK > 0)
