@@ -150,11 +150,11 @@ namespace Belriren
 		{
 			string	RetVal = "0";
 
-			foreach (VypocetDph jeho in this)
+			foreach (VypocetDph Vypocet in this)
 			{
-				if (jeho.Pismeno.CompareTo(RetVal) > 0)
+				if (Vypocet.Pismeno.CompareTo(RetVal) > 0)
 				{
-					RetVal = jeho.Pismeno;
+					RetVal = Vypocet.Pismeno;
 				}
 			}
 
@@ -172,11 +172,11 @@ namespace Belriren
 
 		public VypocetDph NajdiPodleSazby(decimal aSazbaDph)
 		{
-			foreach (VypocetDph jeho in this)
+			foreach (VypocetDph Vypocet in this)
 			{
-				if (jeho.SazbaDphProcent == aSazbaDph)
+				if (Vypocet.SazbaDphProcent == aSazbaDph)
 				{
-					return jeho;
+					return Vypocet;
 				}
 			}
 			return null;
