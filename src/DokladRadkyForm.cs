@@ -492,12 +492,12 @@ namespace Belriren
 		{
 			// Stocktakes, write-offs and issue slips have no price, so the price field and the
 			// total are hidden or disabled.
-			bool GVisible = DruhDokladu!=Config.tdInventura & DruhDokladu!=Config.tdLikvidace & DruhDokladu!=Config.tdVydejka;
+			bool SCenou = DruhDokladu!=Config.tdInventura & DruhDokladu!=Config.tdLikvidace & DruhDokladu!=Config.tdVydejka;
 
-			this.eCena.Visible=GVisible;
-			this.eCena.Enabled=GVisible;
-			this.lCena.Visible=GVisible;
-			this.mSoucet.Enabled=GVisible;
+			this.eCena.Visible=SCenou;
+			this.eCena.Enabled=SCenou;
+			this.lCena.Visible=SCenou;
+			this.mSoucet.Enabled=SCenou;
 		}
 
 		public DokladRadkyForm()
