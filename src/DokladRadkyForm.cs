@@ -73,7 +73,7 @@ namespace Belriren
 		private System.Windows.Forms.Label lPobocka;
 		private System.Windows.Forms.Button bZapsatRadek;
 		private System.Windows.Forms.Label lCena;
-		private System.Windows.Forms.MenuItem mTestTisku;
+		private System.Windows.Forms.MenuItem mTisk;
 		private System.Windows.Forms.MenuItem menuItem6;
 		private System.Windows.Forms.MenuItem mZeZasoby;
 
@@ -599,7 +599,7 @@ namespace Belriren
 			this.mZeZasoby = new System.Windows.Forms.MenuItem();
 			this.menuItem4 = new System.Windows.Forms.MenuItem();
 			this.mSoucet = new System.Windows.Forms.MenuItem();
-			this.mTestTisku = new System.Windows.Forms.MenuItem();
+			this.mTisk = new System.Windows.Forms.MenuItem();
 			this.label1 = new System.Windows.Forms.Label();
 			this.label2 = new System.Windows.Forms.Label();
 			this.lCena = new System.Windows.Forms.Label();
@@ -662,7 +662,7 @@ namespace Belriren
 			this.menuItem1.MenuItems.Add(this.mUzavrit);
 			this.menuItem1.MenuItems.Add(this.mPrerusit);
 			this.menuItem1.MenuItems.Add(this.menuItem6);
-			this.menuItem1.MenuItems.Add(this.mTestTisku);
+			this.menuItem1.MenuItems.Add(this.mTisk);
 			this.menuItem1.MenuItems.Add(this.menuItem5);
 			this.menuItem1.MenuItems.Add(this.mZrusit);
 			this.menuItem1.Text = "Doklad";
@@ -723,10 +723,10 @@ namespace Belriren
 			this.mSoucet.Text = "Součet";
 			this.mSoucet.Click += new System.EventHandler(this.mSoucet_Click);
 			// 
-			// mTestTisku
+			// mTisk
 			// 
-			this.mTestTisku.Text = "Tisk";
-			this.mTestTisku.Click += new System.EventHandler(this.mTestTisku_Click);
+			this.mTisk.Text = "Tisk";
+			this.mTisk.Click += new System.EventHandler(this.mTisk_Click);
 			// 
 			// label1
 			// 
@@ -1461,7 +1461,7 @@ namespace Belriren
 			UkonciZadavaniAktualnihoRadku(true);
 		}
 
-		private void mTestTisku_Click(object sender, System.EventArgs e)
+		private void mTisk_Click(object sender, System.EventArgs e)
 		{
 			try
 			{

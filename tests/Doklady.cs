@@ -464,7 +464,7 @@ namespace Plantis.Tests
 				DokladRadkyForm r = NovyDoklad(a, "mProdejNovy");
 				Kod(a, r, "112345");
 				Zapis(a, r, "2", "10.13");
-				a.Klikni(r, "mTestTisku");
+				a.Klikni(r, "mTisk");
 				Assert.Equal("Konec tisku", a.Zprava("OK"));
 				string tisk = File.ReadAllText(tiskarna);
 				Assert.Contains("Doklad [P-1-0001]", tisk);
@@ -478,7 +478,7 @@ namespace Plantis.Tests
 				r = NovyDoklad(a, "mMaloProdejNovy", h => a.V(() => Aplikace.Pole<TextBox>(h, "eSleva").Text = "10"));
 				Kod(a, r, "112345");
 				Zapis(a, r, "3");
-				a.Klikni(r, "mTestTisku");
+				a.Klikni(r, "mTisk");
 				a.Zprava("OK");
 				string cislo = DateTime.Today.ToString("yy") + "01010001";
 				tisk = File.ReadAllText(tiskarna);
@@ -489,7 +489,7 @@ namespace Plantis.Tests
 				Assert.Contains("Cena celkem vcetne DPH:          33.00", tisk);
 				Assert.Contains(" A   21 %     27.27      5.73     33.00", tisk);
 				// The receipt number is taken once and kept.
-				a.Klikni(r, "mTestTisku");
+				a.Klikni(r, "mTisk");
 				a.Zprava("OK");
 				Assert.Equal(2, File.ReadAllText(tiskarna).Split(new[] { "Doklad " + cislo }, StringSplitOptions.None).Length - 1);
 				Assert.Equal(1, a.Pocet("Prodej1", "Kod=2 AND CisloDokladu='" + cislo + "'"));
@@ -508,7 +508,7 @@ namespace Plantis.Tests
 				Zapis(a, r, "3");
 				Kod(a, r, "133333");
 				Zapis(a, r, "1");
-				a.Klikni(r, "mTestTisku");
+				a.Klikni(r, "mTisk");
 				a.Zprava("OK");
 				tisk = File.ReadAllText(tiskarna);
 				Assert.Contains("Zaokrouhleni:                    -0.26 A", tisk);
