@@ -146,8 +146,7 @@ namespace Belriren
 				File.Delete(DatabaseName);
 			}
 			// vytvoř prázdnou databázi
-			System.Data.SqlServerCe.SqlCeEngine se = new System.Data.SqlServerCe.SqlCeEngine(ConnectionString);
-			se.CreateDatabase();
+			new SqlCeEngine(ConnectionString).CreateDatabase();
 			// vytvoř strukturu
 			VytvorStrukturuDatabaze();
 			MessageBox.Show("Založena prázdná databáze. Nezapomeňte zkontrolovat nastavení databáze (číslo terminálu atd.)...");
@@ -204,8 +203,7 @@ namespace Belriren
 			// Updates the existing counter row; when no row matched, one is inserted, so a
 			// terminal and document kind get a row on first use.
 			SqlCeCommand CmdQuery = new SqlCeCommand(String.Format("UPDATE PouzitaCisla SET MinuleCislo={2} WHERE (Terminal={0})and(Kod={1})",aTerminal,aDruhDokladu,aPouziteCislo),Connection);
-			int i = CmdQuery.ExecuteNonQuery();
-			if(i<=0)
+			if(CmdQuery.ExecuteNonQuery()<=0)
 			{
 				SqlCeCommand CmdQuery2 = new SqlCeCommand(String.Format("INSERT INTO PouzitaCisla (Terminal, Kod, MinuleCislo) VALUES ({0},{1},{2})",aTerminal,aDruhDokladu,aPouziteCislo),Connection);
 				CmdQuery2.ExecuteNonQuery();

@@ -394,7 +394,7 @@ namespace Belriren
 										r["Mnozstvi"]=Convert.ToDecimal(this.eMnozstvi.Text);
 										// The second quantity is reset to zero whenever a line of
 										// a stocktake is saved.
-										if (DruhDokladu==Config.tdInventura) r["Mnozstvi2"]=Convert.ToDecimal(0);
+										if (DruhDokladu==Config.tdInventura) r["Mnozstvi2"]=0M;
 										r["Nazev1"]=this.lZbozi.Text;
 										r["Velikost"]=this.lVelikost.Text;
 										r["Spec1"]=this.lSpec1.Text;
@@ -427,7 +427,7 @@ namespace Belriren
 									r["PartiePobocka"]=AktPartiePobocka;
 									r["PartieKod"]=AktPartieKod;
 									r["Mnozstvi"]=Convert.ToDecimal(this.eMnozstvi.Text);
-									if (DruhDokladu==Config.tdInventura) r["Mnozstvi2"]=Convert.ToDecimal(0);
+									if (DruhDokladu==Config.tdInventura) r["Mnozstvi2"]=0M;
 									r["Nazev1"]=this.lZbozi.Text;
 									r["Velikost"]=this.lVelikost.Text;
 									r["Spec1"]=this.lSpec1.Text;

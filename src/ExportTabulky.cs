@@ -239,14 +239,11 @@ namespace Belriren
 					aCil.Write( Convert.ToDouble( qReader.GetDecimal( Pole.Poradi ) ) );
 					break;
 				case Uni.ftbDateTime:
-					DateTime	Datum = qReader.GetDateTime( Pole.Poradi );
 					// Dates travel as raw tick counts, with no time zone information.
-					long LDatum	= Datum.Ticks;
-					aCil.Write( LDatum );
+					aCil.Write( qReader.GetDateTime( Pole.Poradi ).Ticks );
 					break;
 				default:
-					string string1	= qReader.GetString( Pole.Poradi );
-					aCil.Write( string1 );
+					aCil.Write( qReader.GetString( Pole.Poradi ) );
 					break;
 			}
 		}

@@ -275,15 +275,13 @@ namespace Belriren
 		/// </summary>
 		private string ZjistiDatumSouboru(string aSoubor)
 		{
-			string datumSouboru;
 			string f=Config.Instance.DownloadDir + "\\"+ aSoubor;
             if (!System.IO.File.Exists(f))
 			{return "";}
 			DateTime dt=System.IO.File.GetLastWriteTime(f);
 			// Zero padding keeps this the same width as the server's dates so the two can be
 			// compared as strings.
-			datumSouboru=String.Format("{0:d4}{1:d2}{2:d2}-{3:d2}{4:d2}{5:d2}",dt.Year,dt.Month,dt.Day,dt.Hour,dt.Minute,dt.Second);
-			return datumSouboru;
+			return String.Format("{0:d4}{1:d2}{2:d2}-{3:d2}{4:d2}{5:d2}",dt.Year,dt.Month,dt.Day,dt.Hour,dt.Minute,dt.Second);
 		}
 		
 		/// <summary>
@@ -297,8 +295,7 @@ namespace Belriren
 			{
 				return DateTime.Now;
 			}
-			DateTime result=new DateTime(Convert.ToInt32(aDatum.Substring(0,4)),Convert.ToInt32(aDatum.Substring(4,2)),Convert.ToInt32(aDatum.Substring(6,2)),Convert.ToInt32(aDatum.Substring(9,2)),Convert.ToInt32(aDatum.Substring(11,2)),Convert.ToInt32(aDatum.Substring(13,2)));
-			return result;
+			return new DateTime(Convert.ToInt32(aDatum.Substring(0,4)),Convert.ToInt32(aDatum.Substring(4,2)),Convert.ToInt32(aDatum.Substring(6,2)),Convert.ToInt32(aDatum.Substring(9,2)),Convert.ToInt32(aDatum.Substring(11,2)),Convert.ToInt32(aDatum.Substring(13,2)));
 		}
 
 		/// <summary>

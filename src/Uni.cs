@@ -149,9 +149,7 @@ namespace Belriren
 
 		public static short DbNazevTypuPole2InterniTyp(string aTyp)
 		{
-			SqlDbType jeho = DbNazevTypuPole2Typ(aTyp);
-
-			return DbTypPole2InterniTyp(jeho);
+			return DbTypPole2InterniTyp(DbNazevTypuPole2Typ(aTyp));
 		}
 
 		/// <summary>
@@ -222,8 +220,7 @@ namespace Belriren
 			int ReadCount = reader.Read (data, 0, data.Length);
 			while(ReadCount > 0) 
 			{
-				string s = new string(data, 0, ReadCount);
-				rc.Append(s);
+				rc.Append(new string(data, 0, ReadCount));
 				ReadCount = reader.Read (data, 0, data.Length);
 			}
 			datastream.Close();
@@ -511,14 +508,11 @@ namespace Belriren
 
 		public static void UpravPosunKomponent(Control Kde)
 		{
-			Control kc;
-
 			foreach (Control jc in Kde.Controls)
 			{
-				kc = jc;
 				// Shifts each direct child by the configured offset. Calling it twice shifts the
 				// controls twice.
-				kc.Top = kc.Top + Config.Instance.PosunKomponent;
+				jc.Top = jc.Top + Config.Instance.PosunKomponent;
 			}
 		}
 
@@ -603,7 +597,7 @@ namespace Belriren
 							// pokud je to textbox, vybere text
 							if (aForm.Controls[IndexPole] as TextBox != null)
 							{
-								((TextBox)(aForm.Controls[IndexPole] as TextBox)).SelectAll();
+								((TextBox)aForm.Controls[IndexPole]).SelectAll();
 							}
 							e.Handled = true;
 							break;
