@@ -39,7 +39,7 @@ namespace Belriren
 			decimal I;
 			decimal Z;
 
-			// Desetinne místo se zaokrouhlí ve spravnì smìru
+			// Desetinne místo se zaokrouhlí ve správném směru
 			// Vypočítáme DPH z částky s DHP
 			I = VstupSDph * this.fSazbaDphProcent / (100.0M + this.fSazbaDphProcent);
 			I = decimal.Round(I,2,MidpointRounding.AwayFromZero);
