@@ -86,32 +86,32 @@ namespace Belriren
 			StreamReader sr = null;
 			try
 			{
-				String sw;
+				String line;
 				String data="";
-				int positionOfLess, positionOfGreater;
+				int positionOfCommentStart, positionOfCommentEnd;
 				// Script rules: a statement ends when a line (after comment removal) ends with
 				// ";", and lines are joined with "\n". Text after the last ";" is never executed.
 				sr = new StreamReader(Config.HomeDir+Config.DbScript);
 
-				while((sw = sr.ReadLine())!=null)
+				while((line = sr.ReadLine())!=null)
 				{
 				
 					
 					// Remove comments
 
-					sw = sw.Trim();
-					positionOfLess = sw.IndexOf("/*");
-					positionOfGreater = sw.LastIndexOf("*/");
-					if ((positionOfLess >= 0 ) & (positionOfGreater > positionOfLess))
+					line = line.Trim();
+					positionOfCommentStart = line.IndexOf("/*");
+					positionOfCommentEnd = line.LastIndexOf("*/");
+					if ((positionOfCommentStart >= 0 ) & (positionOfCommentEnd > positionOfCommentStart))
 					{
-						sw = sw.Remove(positionOfLess, positionOfGreater-positionOfLess+2);
-						sw = sw.Trim();
+						line = line.Remove(positionOfCommentStart, positionOfCommentEnd-positionOfCommentStart+2);
+						line = line.Trim();
 					}
 					
 					// Append the line for command
-					if (sw != "")
+					if (line != "")
 					{
-						data = data + sw + "\n";
+						data = data + line + "\n";
 					}
 
 					
