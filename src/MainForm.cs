@@ -512,7 +512,7 @@ namespace Belriren
 		private void ImportujTabulku(string aTabulka, string aKlice)
 		{
 			string tJmenoSouboru=Config.Instance.DownloadDir+"\\"+aTabulka+".dat";
-			string fVlajkaSouboru=tJmenoSouboru+".flg";  // cesta k vlajce (soubor s priponou .flg) k souboru s daty - pritomnost vlajky znamena, ze soubor muze byt zpracovan a vlajka se pak necha za sebou smazat
+			string fVlajkaSouboru=tJmenoSouboru+Config.ImportFlag;  // cesta k vlajce (soubor s priponou .flg) k souboru s daty - pritomnost vlajky znamena, ze soubor muze byt zpracovan a vlajka se pak necha za sebou smazat
 			bool tZnovu=System.IO.File.Exists(fVlajkaSouboru); // Pokud existuje vlajka tak je treba se znovu zpracovat i kdyz je pozadavek na uplny import
 			if (mUplnyImport.Checked || tZnovu)    // mUplnyImport rika druhu importu pro vsechny tabulky 
 			{

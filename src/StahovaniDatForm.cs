@@ -203,7 +203,7 @@ namespace Belriren
 									}
 									f.Close();
 									//vytvoř nulový flag soubor
-                                    using (System.IO.FileStream fl=new System.IO.FileStream(cil+".flg",System.IO.FileMode.Create))
+                                    using (System.IO.FileStream fl=new System.IO.FileStream(cil+Config.ImportFlag,System.IO.FileMode.Create))
 									{
 										fl.Close();
 									}
